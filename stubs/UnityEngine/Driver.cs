@@ -52,7 +52,7 @@ namespace UnityEngine
             PlayerPrefs.prefs.Clear();
             assets = null;
             pendingScene = LoadedScene = null;
-            Time.time = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.clock = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             Input.pos = Vector3.zero;
@@ -73,7 +73,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.clock += Time.deltaTime;
             foreach (var l in layouts.ToArray()) if (!l.dead && l.isActiveAndEnabled) l.Layout();
             Input.down = Input.up = false;
             foreach (var a in pointer.ToArray()) a();
@@ -138,12 +138,12 @@ namespace UnityEngine
 
         public static void Run(float seconds, float dt = 1 / 30f)
         {
-            for (float t = 0; t < seconds - dt / 2; t += dt) Step(dt);
+            for (int i = 0, n = (int)Math.Ceiling(seconds / dt - 1e-3); i < n; i++) Step(dt);
         }
 
         public static bool RunUntil(Func<bool> done, float maxSeconds, float dt = 1 / 30f)
         {
-            for (float t = 0; t < maxSeconds - dt / 2; t += dt)
+            for (int i = 0, n = (int)Math.Ceiling(maxSeconds / dt - 1e-3); i < n; i++)
             {
                 if (done()) return true;
                 Step(dt);

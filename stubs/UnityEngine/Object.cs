@@ -84,7 +84,12 @@ namespace UnityEngine
             g.name = src.name + "(Clone)";
             var t = g.transform;
             if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }
-            else if (world) { t.position = src.transform.position; t.rotation = src.transform.rotation; }
+            else if (world)
+            {
+                t.position = src.transform.position;
+                t.rotation = src.transform.rotation;
+                t.ls = Transform.Div(src.transform.lossyScale, parent ? parent.lossyScale : Vector3.one);
+            }
             if (g.activeInHierarchy) g.SetLive(true);
             return (T)map[original];
         }
@@ -218,12 +223,12 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new();
         internal bool done, endOfFrame;
         internal int frame;
-        internal float until;
+        internal double until;
         internal Coroutine wait;
 
         internal Coroutine(MonoBehaviour o, IEnumerator e) { owner = o; stack.Push(e); }
 
-        internal bool Ready => wait != null ? wait.done : frame < Time.frameCount && Time.time >= until;
+        internal bool Ready => wait != null ? wait.done : frame < Time.frameCount && Time.clock >= until;
 
         internal void Resume()
         {
@@ -239,7 +244,7 @@ namespace UnityEngine
                 switch (e.Current)
                 {
                     case IEnumerator n: stack.Push(n); continue;
-                    case WaitForSeconds w: until = Time.time + w.s; return;
+                    case WaitForSeconds w: until = Time.clock + w.s; return;
                     case WaitForEndOfFrame: endOfFrame = true; return;
                     case Coroutine c: wait = c; return;
                     default: return;
@@ -269,7 +274,7 @@ namespace UnityEngine
             var l = new List<FieldInfo>();
             for (var t = type; t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                    if ((f.Attributes & FieldAttributes.NotSerialized) == 0 && (t.Assembly == stubs || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))))))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false) && (t.Assembly == stubs || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))))))
                         l.Add(f);
             return fields[type] = l.ToArray();
         }
@@ -301,14 +306,14 @@ namespace UnityEngine
             {
                 var et = t.GetElementType();
                 var r = Array.CreateInstance(et, a.Length);
-                for (int i = 0; i < a.Length; i++) { var x = Copy(a.GetValue(i), et, map, depth + 1, stub); if (x != Skip) r.SetValue(x, i); }
+                for (int i = 0; i < a.Length; i++) { var x = Copy(a.GetValue(i), et, map, depth + 1, stub); if (x == Skip) return Skip; r.SetValue(x, i); }
                 return r;
             }
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var et = t.GetGenericArguments()[0];
                 var r = (IList)Activator.CreateInstance(t);
-                foreach (var e in (IList)v) { var x = Copy(e, et, map, depth + 1, stub); r.Add(x == Skip ? null : x); }
+                foreach (var e in (IList)v) { var x = Copy(e, et, map, depth + 1, stub); if (x == Skip) return Skip; r.Add(x); }
                 return r;
             }
             if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != stubs && !(v is IEnumerable))

@@ -37,10 +37,11 @@ namespace UnityEngine
         {
             if (p is not null) v = p.InverseTransformPoint(v);
             v = Quaternion.Inverse(lr) * (v - lp);
-            return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+            return Div(v, ls);
         }
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
+        internal static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
 
         public Transform parent { get => p; set => SetParent(value, true); }
         public void SetParent(Transform parent) => SetParent(parent, true);
@@ -58,8 +59,7 @@ namespace UnityEngine
             {
                 position = wp;
                 rotation = wr;
-                var s = parent is null ? Vector3.one : parent.lossyScale;
-                ls = new Vector3(Div(ws.x, s.x), Div(ws.y, s.y), Div(ws.z, s.z));
+                ls = Div(ws, parent is null ? Vector3.one : parent.lossyScale);
             }
             if (was != go.activeInHierarchy) go.SetLive(!was);
         }
