@@ -7,7 +7,7 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
-        public float time { get; set; }
+        float time;
         internal override void Added() => Driver.ticking.Add(this);
 
         public void Play()

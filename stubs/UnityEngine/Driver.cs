@@ -52,7 +52,7 @@ namespace UnityEngine
             PlayerPrefs.prefs.Clear();
             assets = null;
             pendingScene = LoadedScene = null;
-            Time.clock = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.clock = Time.deltaTime = 0;
             Time.frameCount = 0;
             Time.timeScale = 1;
             Input.pos = Vector3.zero;
@@ -71,7 +71,6 @@ namespace UnityEngine
         public static void Step(float dt = 1 / 30f)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.clock += Time.deltaTime;
             foreach (var l in layouts.ToArray()) if (!l.dead && l.isActiveAndEnabled) l.Layout();

@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static double clock;
         public static float time => (float)clock;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1;
     }

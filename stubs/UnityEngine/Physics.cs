@@ -7,7 +7,7 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
+        internal Vector2 offset;
         internal override void Added() => Driver.colliders.Add(this);
         internal bool Live => !dead && isActiveAndEnabled;
 
@@ -160,6 +160,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             foreach (var b in Driver.bodies.ToArray()) if (!b.dead) b.Integrate(dt);
+            if (Driver.bodies.Count == 0 && touching.Count == 0) return;
             var now = new HashSet<long>();
             var live = Driver.colliders.FindAll(c => c.Live);
             var boxes = new Dictionary<Collider2D, (Vector2 min, Vector2 max)>();
