@@ -74,7 +74,7 @@ namespace Spine
 
     public class RegionAttachment : Attachment
     {
-        public RegionAttachment(string name) : base(name) { }
+        internal RegionAttachment(string name) : base(name) { }
     }
 
     public class Skeleton
@@ -83,7 +83,7 @@ namespace Spine
         public SkeletonData Data => data;
         public ExposedList<SkeletonSlot> Slots { get; }
 
-        public Skeleton(SkeletonData data)
+        internal Skeleton(SkeletonData data)
         {
             this.data = data;
             Slots = new ExposedList<SkeletonSlot>(data.slots.Items.Select((s, i) => new SkeletonSlot(s, data.defaultSkin.attachments[i].FirstOrDefault())));
