@@ -1,5 +1,4 @@
 using Bone2D;
-using Effect;
 using GameUtils;
 using UnityEngine.UI;
 using System;
@@ -7,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
-using GameUiAdapterSpace;
 
 namespace Level1
 {
@@ -308,7 +306,7 @@ namespace Level1
             // into its place.
             if (tool.name.Contains("waste"))
             {
-                trashcan.ThrowItem(tool.GetComponent<SpriteRenderer>());
+                trashcan.ThrowItem(tool.GetComponent<SpriteRenderer>(), Vector2.one * 0.8f);
                 if (++throwCount == throwAwayDrags.Count)
                 {
                     Debug.Log("Throw Done!");

@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using DragonBones;
 using DG.Tweening;
 using System.Collections.Generic;
 
-using SimpleJSON;
 namespace Level1
 {
     /// <summary>

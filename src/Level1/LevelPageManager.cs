@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using GameUtils;
-using GameUtils.UI;
 using UnityEngine;
 
 namespace Level1

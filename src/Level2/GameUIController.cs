@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameUtils.UI;
 
 using DG.Tweening;
 

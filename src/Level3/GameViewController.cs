@@ -80,7 +80,7 @@ namespace Level3
                     // The partner slot name is the drag slot's name with "_drag" taken out, for
                     // example "cup_drag_1" gives "cup_1". That slot must have a child named
                     // "<slot>_dragtarget" with a Collider2D.
-                    string matchStr = drag.parentSlot.gameObject.name.FormerPart("_drag", removeInclude: false) + drag.parentSlot.gameObject.name.LatterPart("_drag", removeInclude: false);
+                    string matchStr = drag.parentSlot.gameObject.name.FormerPart("_drag", includeSeparator: false) + drag.parentSlot.gameObject.name.LatterPart("_drag", includeSeparator: false);
                     var targetSlot = drag.parentSlot.armature.GetSlot(matchStr);
                     if (targetSlot == null)
                     {

@@ -1,0 +1,38 @@
+using Bone2D;
+using UnityEngine;
+
+[RequireComponent(typeof(SpriteDrag), typeof(SpriteDragHoverListener))]
+public class ArmatureSlotSpriteDrag : MonoBehaviour
+{
+    public bool awake;
+    public SpriteDragHoverListener hover;
+    public Slot parentSlot;
+    public Slot targetSlot;
+
+    public bool DragEnable
+    {
+        set { GetComponent<SpriteDrag>().touchEnable = value; }
+    }
+
+    void Awake()
+    {
+        hover = GetComponent<SpriteDragHoverListener>();
+        hover.callBack.OnPickEvent.AddListener(OnPick);
+        awake = true;
+    }
+
+    void OnPick(GameObject tool)
+    {
+        SpriteRenderer render = GetComponent<SpriteRenderer>();
+        Color slotColor = parentSlot.color;
+        if (render)
+            render.color = slotColor;
+        parentSlot.color = Color.clear;
+        GetComponent<SpriteDrag>().OnTweenBackActionOnce += (SpriteDrag drag) =>
+        {
+            if (render)
+                render.color = Color.clear;
+            parentSlot.color = slotColor;
+        };
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class FoamCleanTool : BaseTool
+{
+    public UnityEvent onCleanComplete = new UnityEvent();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class FoamTool : BaseTool
+{
+    public UnityEvent onAddComplete = new UnityEvent();
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HandleTarget : MonoBehaviour
+{
+    public int userInteger;
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class ScribbleCleanTool : BaseTool
+{
+    public UnityEvent OnCheckComplete = new UnityEvent();
+}

@@ -1,0 +1,6 @@
+using UnityEngine.Events;
+
+public class ScribbleTool : BaseTool
+{
+    public UnityEvent OnCheckComplete = new UnityEvent();
+}
