@@ -1,7 +1,6 @@
 using Bone2D;
 using UnityEngine;
 
-[RequireComponent(typeof(SpriteDrag), typeof(SpriteDragHoverListener))]
 public class ArmatureSlotSpriteDrag : MonoBehaviour
 {
     public bool awake;
@@ -16,7 +15,11 @@ public class ArmatureSlotSpriteDrag : MonoBehaviour
 
     void Awake()
     {
+        if (!GetComponent<SpriteDrag>())
+            gameObject.AddComponent<SpriteDrag>();
         hover = GetComponent<SpriteDragHoverListener>();
+        if (!hover)
+            hover = gameObject.AddComponent<SpriteDragHoverListener>();
         hover.callBack.OnPickEvent.AddListener(OnPick);
         awake = true;
     }

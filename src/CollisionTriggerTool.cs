@@ -10,7 +10,6 @@ public class CollisionTriggerTool : BaseTool
     public Collider2D currentCollider;
     public Collider2D[] colliders;
     public Transform[] draggingTips;
-    public UGUIDrag drager;
     public string startDragSoundPath;
     public AudioClip startDragVoice;
     public ParticleSystem dragingParticle;
@@ -21,9 +20,9 @@ public class CollisionTriggerTool : BaseTool
     AudioSource m_Sound;
     AudioClip m_Clip;
 
-    void Awake()
+    public UGUIDrag drager
     {
-        drager = GetComponent<UGUIDrag>();
+        get { return GetComponent<UGUIDrag>(); }
     }
 
     public int totalColliderCount
@@ -43,7 +42,7 @@ public class CollisionTriggerTool : BaseTool
 
     public void SetDragEnable(bool enable)
     {
-        drager.dragEnable = enable;
+        drager.SetDragEnable(enable);
     }
 
     public void RemoveCurrentCollider(Action callback = null, bool disableCollider = true)
@@ -90,7 +89,7 @@ public class CollisionTriggerTool : BaseTool
 
     internal override void Dragged()
     {
-        Collider2D hit = colliders == null ? null : Array.Find(Physics2D.OverlapPointAll(transform.position, -1), IsTarget);
+        Collider2D hit = colliders == null ? null : Array.Find(Physics2D.OverlapPointAll(transform.position), IsTarget);
         if (hit)
         {
             currentCollider = hit;

@@ -35,7 +35,7 @@ public class CommonToolLogicManager
     public static Tweener DOFadeSlot(Slot slot, Color to, float duration, Ease ease = Ease.OutQuad, TweenCallback complete = null)
     {
         Color from = slot.color;
-        Tweener tween = DOTween.To(() => 0f, t => slot.color = Color.Lerp(from, to, t), 1f, duration).SetEase(ease);
+        Tweener tween = DOTween.To(() => 0f, t => slot.color = new Color(from.r + (to.r - from.r) * t, from.g + (to.g - from.g) * t, from.b + (to.b - from.b) * t, from.a + (to.a - from.a) * t), 1f, duration).SetEase(ease);
         if (complete != null)
             tween.OnComplete(complete);
         return tween;
@@ -46,7 +46,7 @@ public class CommonToolLogicManager
         Collider2D target = tool.currentCollider;
         Slot slot = target.GetComponentInParent<Slot>();
         Color color = slot.color;
-        color.a = Mathf.Max(0, color.a - step);
+        color.a = Math.Max(0, color.a - step);
         slot.color = color;
         if (color.a > 0)
             return;
@@ -65,7 +65,7 @@ public class CommonToolLogicManager
         Color color = getter();
         if (color.a <= 0)
             return;
-        color.a = Mathf.Max(0, color.a - step);
+        color.a = Math.Max(0, color.a - step);
         setter(color);
         if (color.a <= 0 && onDone != null)
             onDone();

@@ -27,7 +27,7 @@ public class RenderTexturePainter : MonoBehaviour
         if (!m_Drawing)
             m_LastPosition = position;
         m_Drawing = true;
-        int steps = Mathf.Max(1, (int)Vector2.Distance(m_LastPosition, position));
+        int steps = System.Math.Max(1, (int)Vector2.Distance(m_LastPosition, position));
         for (int i = 0; i <= steps; i++)
         {
             Vector2 point = m_LastPosition + (position - m_LastPosition) * ((float)i / steps);

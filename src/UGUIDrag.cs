@@ -16,7 +16,6 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     public event Action<UGUIDrag> OnTweenOverActionOnce;
 
-    BaseTool m_Tool;
     bool m_DragEnable = true;
     bool m_Dragging;
     bool m_Backing;
@@ -25,33 +24,29 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
 
     void Awake()
     {
-        m_Tool = GetComponent<BaseTool>();
         m_StartPosition = transform.position;
         m_StartScale = transform.localScale;
     }
 
-    internal bool dragEnable
+    internal void SetDragEnable(bool enable)
     {
-        get { return m_DragEnable; }
-        set
-        {
-            m_DragEnable = value;
-            if (!value)
-                m_Dragging = false;
-        }
+        m_DragEnable = enable;
+        if (!enable)
+            m_Dragging = false;
     }
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (!m_DragEnable || m_Backing || (m_Tool && m_Tool.lockType != BaseTool.LockType.None))
+        BaseTool tool = GetComponent<BaseTool>();
+        if (!m_DragEnable || m_Backing || (tool && tool.lockType != BaseTool.LockType.None))
             return;
         m_Dragging = true;
         m_StartPosition = transform.position;
         m_StartScale = transform.localScale;
         if (dragingParentNode)
             transform.SetParent(dragingParentNode);
-        if (m_Tool)
-            m_Tool.DragBegan();
+        if (tool)
+            tool.DragBegan();
     }
 
     public void OnDrag(PointerEventData eventData)
@@ -60,8 +55,9 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             return;
         Vector3 position = Camera.main.ScreenToWorldPoint(eventData.position);
         transform.position = new Vector3(position.x + dragOffset.x, position.y + dragOffset.y, transform.position.z);
-        if (m_Tool)
-            m_Tool.Dragged();
+        BaseTool tool = GetComponent<BaseTool>();
+        if (tool)
+            tool.Dragged();
     }
 
     public void OnEndDrag(PointerEventData eventData)
@@ -70,8 +66,9 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
             return;
         m_Dragging = false;
         BackPosition();
-        if (m_Tool)
-            m_Tool.DragEnded();
+        BaseTool tool = GetComponent<BaseTool>();
+        if (tool)
+            tool.DragEnded();
     }
 
     public void BackPosition(DragBackEffect effect = DragBackEffect.TweenPosition, float duration = 0.2f)

@@ -25,6 +25,12 @@ namespace UnityEngine
         internal static void LogException(Exception e) => LogError(e);
     }
 
+    public static class Screen
+    {
+        public static int width => Driver.ScreenWidth;
+        public static int height => Driver.ScreenHeight;
+    }
+
     public static class Input
     {
         internal static Vector3 pos;
