@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class AudioManager : MonoBehaviour
+{
+    static AudioManager m_Instance;
+
+    public static AudioManager Instance
+    {
+        get
+        {
+            if (m_Instance == null)
+            {
+                var go = new GameObject("AudioManager");
+                DontDestroyOnLoad(go);
+                m_Instance = go.AddComponent<AudioManager>();
+            }
+            return m_Instance;
+        }
+    }
+
+    List<AudioSource> m_Effects = new List<AudioSource>();
+    Dictionary<string, AudioSource> m_Musics = new Dictionary<string, AudioSource>();
+    int m_StopCount;
+
+    void Awake()
+    {
+        AudioListener.volume = PlayerPrefs.GetInt("audio", 1);
+    }
+
+    public AudioSource PlaySoundEffect(string path, float volume = 1f, float delay = 0f)
+    {
+        var clip = Resources.Load<AudioClip>(path);
+        if (delay > 0)
+        {
+            StartCoroutine(PlayLater(clip, volume, delay, m_StopCount));
+            return null;
+        }
+        return Play(clip, volume);
+    }
+
+    public AudioSource PlaySoundEffect(AudioClip clip)
+    {
+        return Play(clip, 1f);
+    }
+
+    IEnumerator PlayLater(AudioClip clip, float volume, float delay, int stopCount)
+    {
+        yield return new WaitForSeconds(delay);
+        if (stopCount == m_StopCount)
+            Play(clip, volume);
+    }
+
+    AudioSource Play(AudioClip clip, float volume)
+    {
+        var source = m_Effects.Find(s => !s.isPlaying);
+        if (source == null)
+        {
+            source = gameObject.AddComponent<AudioSource>();
+            m_Effects.Add(source);
+        }
+        source.clip = clip;
+        source.volume = volume;
+        source.loop = false;
+        source.Play();
+        return source;
+    }
+
+    public void PlayMusic(string path, float volume = 1f, bool loop = true)
+    {
+        AudioSource source;
+        if (!m_Musics.TryGetValue(path, out source))
+        {
+            source = gameObject.AddComponent<AudioSource>();
+            m_Musics[path] = source;
+        }
+        source.clip = Resources.Load<AudioClip>(path);
+        source.volume = volume;
+        source.loop = loop;
+        source.Play();
+    }
+
+    public void StopMusicByPath(string path)
+    {
+        AudioSource source;
+        if (m_Musics.TryGetValue(path, out source))
+            source.Stop();
+    }
+
+    /// <summary>
+    /// Stops every effect, including delayed ones not yet started; music only when stopMusic.
+    /// </summary>
+    public void StopAll(bool stopMusic)
+    {
+        m_StopCount++;
+        foreach (var source in m_Effects)
+            source.Stop();
+        if (stopMusic)
+        {
+            foreach (var source in m_Musics.Values)
+                source.Stop();
+        }
+    }
+}

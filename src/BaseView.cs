@@ -1,0 +1,38 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class BaseView : MonoBehaviour
+{
+    public event Action OnPreloaded;
+
+    [NonSerialized]
+    public bool preLoaded;
+
+    public void StartPreLoad()
+    {
+        StartCoroutine(PreLoad());
+    }
+
+    IEnumerator PreLoad()
+    {
+        yield return null;
+        PreLoadComplete();
+    }
+
+    protected virtual void PreLoadComplete()
+    {
+        if (preLoaded)
+            return;
+        preLoaded = true;
+        if (OnPreloaded != null)
+            OnPreloaded();
+    }
+
+    protected IEnumerator DelayCallBack(float delay, Action callBack)
+    {
+        yield return new WaitForSeconds(delay);
+        if (callBack != null)
+            callBack();
+    }
+}

@@ -1,0 +1,7 @@
+public class CongratulationPopUpController : ConfirmPopUpController
+{
+    public static CongratulationPopUpController Create(string prefabName)
+    {
+        return Show<CongratulationPopUpController>(prefabName);
+    }
+}

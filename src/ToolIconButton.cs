@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// A second-bar icon. A locked icon offers the content purchase instead of its click event.
+/// </summary>
+public class ToolIconButton : MonoBehaviour, IPointerClickHandler
+{
+    public UnityEvent onClickEvent = new UnityEvent();
+
+    public bool locked;
+    public GameObject lockIcon;
+
+    public void OnPointerClick(PointerEventData eventData)
+    {
+        if (locked)
+        {
+            BasePopUp.Show<IapPopUp>("IapPopUp");
+            return;
+        }
+        onClickEvent.Invoke();
+    }
+
+    public void Unlock(bool withEffect)
+    {
+        locked = false;
+        if (lockIcon)
+            lockIcon.SetActive(false);
+    }
+}
