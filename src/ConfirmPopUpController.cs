@@ -18,7 +18,7 @@ public class ConfirmPopUpController : BasePopUp
         return Show<ConfirmPopUpController>("ConfirmPopUp");
     }
 
-    protected void Awake()
+    void Awake()
     {
         btnYes.onClick.AddListener(() => Answer(true));
         btnNo.onClick.AddListener(() => Answer(false));

@@ -7,7 +7,7 @@ public static class DyIcons
 
     /// <summary>
     /// Builds a group like a hand-made one: a ToggleGroup whose children, top to bottom, are
-    /// toggles with a ToolIconButton and an "Icon" image.
+    /// toggles (laid out by the group) with a ToolIconButton and an "Icon" image.
     /// </summary>
     public static GameObject CreateIcons(DyCreateSecondIconConfig config, Transform parent)
     {
@@ -19,7 +19,6 @@ public static class DyIcons
         {
             var icon = NewRect(config.key + i, group);
             icon.sizeDelta = new Vector2(iconSize, iconSize);
-            icon.anchoredPosition = new Vector2(0, group.sizeDelta.y / 2 - iconSize * (i + 0.5f));
             icon.gameObject.AddComponent<Image>().color = Color.clear;
             icon.gameObject.AddComponent<Toggle>().group = toggleGroup;
             icon.gameObject.AddComponent<ToolIconButton>();

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 
+/// <summary>
+/// Named parameterless events. A listener whose object has been destroyed is dropped, not called.
+/// </summary>
 public static class Messenger
 {
     static Dictionary<string, Action> m_Events = new Dictionary<string, Action>();
@@ -22,7 +25,15 @@ public static class Messenger
     public static void Broadcast(string eventType)
     {
         Action listeners;
-        if (m_Events.TryGetValue(eventType, out listeners) && listeners != null)
-            listeners();
+        if (!m_Events.TryGetValue(eventType, out listeners) || listeners == null)
+            return;
+        foreach (Action listener in listeners.GetInvocationList())
+        {
+            var owner = listener.Target as UnityEngine.Object;
+            if (listener.Target is UnityEngine.Object && owner == null)
+                RemoveListener(eventType, listener);
+            else
+                listener();
+        }
     }
 }
