@@ -19,7 +19,7 @@ public class GamePageManager : BasePageManager
     protected override void Awake()
     {
         currentLevelIndex = GetLevelIndex();
-        // Set last: BaseGameUIController starts using the references and the index once this appears.
+        // Set last: BaseGameUIController starts using this page, its references and index, once it appears.
         gamePageInstance = this;
     }
 
