@@ -21,6 +21,8 @@ public class ArmatureSlotSpriteDrag : MonoBehaviour
         if (!hover)
             hover = gameObject.AddComponent<SpriteDragHoverListener>();
         hover.callBack.OnPickEvent.AddListener(OnPick);
+        if (!parentSlot)
+            parentSlot = GetComponentInParent<Slot>();
         awake = true;
     }
 

@@ -82,6 +82,8 @@ public class CollisionTriggerTool : BaseTool
             m_Sound = AudioManager.Instance.PlaySoundEffect(startDragSoundPath);
             m_Clip = m_Sound ? m_Sound.clip : null;
         }
+        if (startDragVoice)
+            AudioManager.Instance.PlaySoundEffect(startDragVoice);
         if (dragingParticle)
             dragingParticle.Play();
         base.DragBegan();
