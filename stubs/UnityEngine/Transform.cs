@@ -102,6 +102,8 @@ namespace UnityEngine
 
         internal bool Contains(Vector3 world)
         {
+            var s = lossyScale;
+            if (s.x == 0 || s.y == 0) return false;
             var l = InverseTransformPoint(world);
             return System.Math.Abs(l.x) <= sizeDelta.x / 2 && System.Math.Abs(l.y) <= sizeDelta.y / 2;
         }
