@@ -227,9 +227,8 @@ public class BaseGameUIController : MonoBehaviour
             if (GamePageManager.gamePageInstance.baseGameViewController.allToolsDic.ContainsKey(tool.name))
             {
                 Debug.LogError("already contains key: " + tool.name);
-                // On a duplicate name this logs and stops wiring every remaining tool in the
-                // array, not just the duplicate.
-                break;
+                // A duplicate name is logged and skipped; the remaining tools are still wired.
+                continue;
             }
             GamePageManager.gamePageInstance.baseGameViewController.allToolsDic.Add(tool.name, tool);
 
