@@ -75,6 +75,7 @@ public class Level1Tests
         Drag(At("book_drag_1_drag"), At("book_1_dragtarget"));
         Driver.Run(0.5f);
         Assert.NotNull(GameObject.Find("book_drag_1_drag"));
+        Assert.NotNull(GameObject.Find("Trashcan").GetComponentInChildren<Rigidbody2D>());
         Tap(At("closet_1_switchclick"));
         Drag(At("book_drag_1_drag"), At("book_1_dragtarget"));
         Drag(At("cup_drag_1_drag"), At("cup_1_dragtarget"));
@@ -112,6 +113,7 @@ public class Level1Tests
         }
         Until(() => !Blocked && GameObject.Find("NextBtn"));
         Driver.Run(0.5f);
+        Assert.Equal(2, GameObject.Find("bed_1").GetComponent<Bone2D.Slot>().displayIndex);
         Tap(At("NextBtn"));
         Until(() => Driver.LoadedScene == "MapPage");
 
