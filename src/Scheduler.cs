@@ -13,6 +13,7 @@ public class Scheduler : MonoBehaviour
         /// -1 marks repeat without limit.
         /// </summary>
         public int times = -1;
+        public float elapsed;
     }
     private static Scheduler m_instance;
     private Dictionary<string, ScheduleTarget> _scheduleFunctionsDic = new Dictionary<string, ScheduleTarget>();
@@ -58,23 +59,24 @@ public class Scheduler : MonoBehaviour
             Debug.Log("Schedule: " + key + " is running! ");
             return;
         }
+        Schedule(key, 0f, function);
     }
     public void Schedule(string key, float interval, System.Action function)
     {
-
+        Schedule(key, interval, -1, function);
     }
     public void Schedule(string key, float interval, int times, System.Action function)
     {
-
+        _scheduleFunctionsDic[key] = new ScheduleTarget { key = key, function = function, interval = interval, times = times };
     }
 
     public void Pause()
     {
-
+        enabled = false;
     }
     public void Resume()
     {
-
+        enabled = true;
     }
 
 
@@ -86,6 +88,15 @@ public class Scheduler : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-
+        foreach (var target in new List<ScheduleTarget>(_scheduleFunctionsDic.Values))
+        {
+            target.elapsed += Time.deltaTime;
+            if (target.elapsed < target.interval || _scheduleFunctionsDic[target.key] != target)
+                continue;
+            target.elapsed -= target.interval;
+            target.function();
+            if (--target.times == 0 && _scheduleFunctionsDic[target.key] == target)
+                _scheduleFunctionsDic.Remove(target.key);
+        }
     }
 }

@@ -41,10 +41,6 @@ public class Trashcan : MonoBehaviour
             {
                 displayText.color = Color.white;
             }
-
-            // This last line always clears the colour, so the count text never shows whichever
-            // branch above ran.
-            displayText.color = Color.clear;
         }
     }
 
