@@ -36,15 +36,14 @@ public class MapUIController : MonoBehaviour
     {
         yield return new WaitForSeconds(0.1f);
 
-        // Buttons drop one after another 0.2 seconds apart, and each rope sound matches its
-        // button's delay.
+        // Home, sound and store drop 0.2 seconds apart, each with its rope sound at its delay.
         btnHome.DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack);
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f);
 
         (btnSound.transform as RectTransform).DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack).SetDelay(0.2f);
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f, 0.2f);
 
-        btnStore.DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack);
+        btnStore.DOAnchorPosY(-60, 0.2f).SetEase(Ease.OutBack).SetDelay(0.4f);
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f, 0.4f);
 
         int audio = PlayerPrefs.GetInt("audio", 1);
