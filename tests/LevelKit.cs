@@ -24,8 +24,8 @@ using Xunit;
 //   BoxCollider2D Target(string name, Transform parent, float x, float y, float size = 1)  trigger + inactive "Arrow"
 //   Trashcan Trashcan(Transform parent, float x, float y)   target "TrashTarget" (no renderer), "Content"
 //   CleanupGameGenerator Generate(Transform parent, params Armature[] armatures)
-//       the editor's passes on active armatures: drag colliders, dragers ("_dragtarget"s), switch and
-//       rotate clicks, "_target"s (cleanser water) — all names as the generator makes them
+//       the editor's passes (armatures active; deactivate the view afterwards): drag colliders, dragers
+//       ("_dragtarget"s), switch and rotate clicks, "_target"s (cleanser water), named as the generator names them
 //   Spine.SkeletonData Skeleton(params string[] anims)    1 s animations
 //   T Story<T>(Transform parent, Spine.SkeletonData data, params (string voice, string anim)[] lines)  inactive; child "Role"
 //   TPage Page<TPage>(BaseGameUIController ui, BaseGameViewController view)  sets references, wakes UI and page
