@@ -29,12 +29,14 @@ using Xunit;
 //   Spine.SkeletonData Skeleton(params string[] anims)    1 s animations
 //   T Story<T>(Transform parent, Spine.SkeletonData data, params (string voice, string anim)[] lines)  inactive; child "Role"
 //   TPage Page<TPage>(BaseGameUIController ui, BaseGameViewController view)  sets references, wakes UI and page
+//   T Popup<T>(string name)       registered popup prefab "<name>" (800 x 600 px) with T; build its children under it
 // Player:
 //   Vector3 At(string name)       world position of the active object named so
 //   bool Blocked                  a BlockLayer is up
 //   void Tap(Vector3 at)
 //   void Drag(Vector3 from, Vector3 to, int wiggles = 0)   press, 10 moves, wiggles of 5 px (repeat UI hovers), release
 //   void Until(Func<bool> done, float max = 30)           runs frames; fails the test on time-out
+//   void Shown(string name)       waits for the object named so, then until it is grown to full size and unblocked
 public static class Kit
 {
     public static Transform Scene()
@@ -71,8 +73,12 @@ public static class Kit
     {
         var ui = Rect("UI", canvas, 0, 0, false, 1024, 768);
         ui.gameObject.SetActive(false);
-        Rect("HandUITip", ui).gameObject.SetActive(false);
-        Rect("HandClickTip", ui).gameObject.SetActive(false);
+        foreach (var tip in new[] { "HandUITip", "HandClickTip" })
+        {
+            var image = Rect(tip, ui).GetComponent<Image>();
+            image.raycastTarget = false;
+            image.gameObject.SetActive(false);
+        }
         var left = Rect("Left_Anchor", ui, -512, 0, false);
         var bar = Rect("FirstBar", left, -130, 0, false, 120, 600);
         var content = Rect("Content", bar, 0, 0, false, 120, 600);
@@ -191,6 +197,14 @@ public static class Kit
         return page;
     }
 
+    public static T Popup<T>(string name) where T : BasePopUp
+    {
+        var prefab = Driver.Asset(name);
+        prefab.AddComponent<RectTransform>().sizeDelta = new Vector2(800, 600);
+        Driver.RegisterResource(name, prefab);
+        return prefab.AddComponent<T>();
+    }
+
     public static Vector3 At(string name) => GameObject.Find(name).transform.position;
 
     public static bool Blocked => GameObject.Find("BlockLayer2");
@@ -213,4 +227,11 @@ public static class Kit
 
     public static void Until(Func<bool> done, float max = 30, [CallerArgumentExpression("done")] string what = null) =>
         Assert.True(Driver.RunUntil(done, max), "timed out: " + what);
+
+    public static void Shown(string name)
+    {
+        Until(() => GameObject.Find(name));
+        Driver.Run(0.5f);
+        Until(() => GameObject.Find(name).transform.lossyScale.x > 0.0099f && !Blocked);
+    }
 }
