@@ -812,7 +812,7 @@ namespace Level4
             BlockLayer.Show("BlockLayer2");
             yield return new WaitForSeconds(0.5f);
             LevelPageManager.Instance.uiController.HideFirstBar();
-            LevelPageManager.Instance.uiController.HideSecondBar();
+            LevelPageManager.Instance.uiController.HideSecondBar(false);
             AudioManager.Instance.PlaySoundEffect(finishStory.SoundDatas[0].filePath);
             yield return new WaitForSeconds(1.5f);
             OnGameDone();
