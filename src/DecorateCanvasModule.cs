@@ -148,7 +148,7 @@ public class DecorateCanvasModule : MonoBehaviour
     }
 
     /// <summary>
-    /// Index -1 removes the pattern and returns early with no sound.
+    /// Index -1 clears the pattern sprite (or hides the slot's displays) and returns early with no sound.
     /// </summary>
     void ChangePattern(int index, bool sound = true)
     {
@@ -156,7 +156,7 @@ public class DecorateCanvasModule : MonoBehaviour
         {
             if (index == -1)
             {
-                baseDecorateItem.pattern = null;
+                baseDecorateItem.pattern.sprite = null;
                 return;
             }
             else
