@@ -487,8 +487,8 @@ public class CleanupGameGenerator : MonoBehaviour
                     // slot's name around PCHAR_STRING. It is looked up in the same armature, and
                     // only a log line results when it is missing.
                     if (slot.name.Contains("_drag")
-                        && !slot.transform.Find($"{otherSlotName}_dragtarget")
-                        //当存在_target 的 slot就没有必要再生成了
+                        && !armature.GetSlot(otherSlotName)?.transform.Find($"{otherSlotName}_dragtarget")
+                        //对应插槽下已有 _dragtarget 就没有必要再生成了
                         )
                     {
                         var targetSlot = drager.parentSlot.armature.GetSlot(otherSlotName);
