@@ -22,7 +22,7 @@ public class FinishGameViewController : BaseView
 
     public void ShowStory(Action callBack)
     {
-        // callBack is never invoked, so the caller's UI reveal does not run from here.
+        // callBack (the caller's UI reveal) runs when the story ends, as in Levels 1-4.
         StartCoroutine(DelayCallBack(0.1f, () =>
         {
             story.StartStory();
@@ -30,6 +30,7 @@ public class FinishGameViewController : BaseView
             // trigger it.
             story.OnStoryEnd += () =>
             {
+                callBack();
                 ShowNextSummary();
             };
         }));

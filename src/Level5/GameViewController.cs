@@ -16,12 +16,9 @@ namespace Level5
         }
 
 
-        /// <summary>
-        /// The body is empty, so callBack is never invoked and anything waiting on it never runs.
-        /// </summary>
         public void ShowStory(Action callBack)
         {
-
+            callBack();
         }
 
         protected override void PreLoadComplete()
