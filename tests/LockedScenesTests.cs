@@ -1,84 +1,41 @@
-using System.Collections.Generic;
-using Spine;
-using Spine.Unity;
-using SoundTimeLinePlayer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class LockedScenesTests
 {
-    static RectTransform Rect(string name, Transform parent, float x = 0, float y = 0)
-    {
-        var rect = new GameObject(name).AddComponent<RectTransform>();
-        rect.SetParent(parent);
-        rect.localScale = Vector3.one;
-        rect.localPosition = new Vector3(x, y, 0);
-        rect.sizeDelta = new Vector2(100, 100);
-        rect.gameObject.AddComponent<Image>();
-        return rect;
-    }
-
-    static T Scene<T>() where T : BaseGameUIController
+    static T UI<T>() where T : BaseGameUIController
     {
         Driver.Reset();
-        var cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>().orthographicSize = 3.84f;
-        cam.transform.position = new Vector3(0, 0, -10);
         var iap = Driver.Asset("IapPopUp").AddComponent<IapPopUp>();
-        iap.btnBuy = Rect("Buy", iap.transform, -200).gameObject.AddComponent<Button>();
-        iap.btnClose = Rect("Close", iap.transform, 200).gameObject.AddComponent<Button>();
+        iap.btnBuy = Kit.Rect("Buy", iap.transform, -200).gameObject.AddComponent<Button>();
+        iap.btnClose = Kit.Rect("Close", iap.transform, 200).gameObject.AddComponent<Button>();
         Driver.RegisterResource("IapPopUp", iap.gameObject);
-        var canvas = new GameObject("Canvas");
-        canvas.tag = "Canvas";
-        canvas.SetActive(false);
-        canvas.transform.localScale = Vector3.one * 0.01f;
-        foreach (var n in new[] { "HandUITip", "HandClickTip", "StoreBtn", "HomeBtn", "MoreBtnInGame" })
-            Rect(n, canvas.transform, 0, 420);
-        var ui = canvas.AddComponent<T>();
-        ui.firstBarButtons = new Button[0];
-        return ui;
+        return Kit.UI<T>(Kit.Scene(), new string[0], new string[0]);
     }
 
     static Level5.LevelPageManager Level5Scene()
     {
-        var ui = Scene<Level5.GameUIController>();
-        var tool = Rect("BellTool", ui.transform, 300).gameObject;
-        tool.AddComponent<UGUIDrag>();
-        tool.AddComponent<UIToolCompleteCheck>().clickTool = true;
-        var view = new GameObject("GameView");
-        view.SetActive(false);
-        var page = new GameObject("PageManager");
-        page.SetActive(false);
-        var manager = page.AddComponent<Level5.LevelPageManager>();
-        manager.baseGameUIController = ui;
-        manager.baseGameViewController = view.AddComponent<Level5.GameViewController>();
-        ui.gameObject.SetActive(true);
-        page.SetActive(true);
-        return manager;
+        var ui = UI<Level5.GameUIController>();
+        Kit.Rect("BellTool", ui.transform, 300).gameObject.AddComponent<UGUIDrag>().gameObject
+            .AddComponent<UIToolCompleteCheck>().clickTool = true;
+        return Kit.Page<Level5.LevelPageManager>(ui, Kit.Go("GameView", null, 0, 0, false).AddComponent<Level5.GameViewController>());
     }
 
     static Level6.FinishPageManager Level6Scene()
     {
-        var ui = Scene<FinishUIController>();
-        var summary = Rect("Summary", ui.transform).gameObject.AddComponent<SummaryDisplayUI>();
-        summary.items = new[] { Rect("Item", summary.transform) };
-        summary.itemTime = 3f;
-        summary.btnSkip = Rect("Skip", summary.transform, 300, -300).gameObject.AddComponent<Button>();
-        summary.gameObject.SetActive(false);
-        var view = new GameObject("GameView").AddComponent<FinishGameViewController>();
-        view.nextSummary = summary;
-        var storyObject = new GameObject("Story");
-        storyObject.SetActive(false);
-        storyObject.transform.SetParent(view.transform);
-        view.story = storyObject.AddComponent<Level6.LevelStartStory>();
-        view.story.mainSkAnimation = storyObject.AddComponent<SkeletonAnimation>();
-        view.story.mainSkAnimation.SetSkeletonData(SkeletonData.Create(new[] { ("115", 2f) }, new (string, string[])[0]));
-        view.story.SoundDatas = new List<TimeLineData> { new TimeLineData { filePath = "Vo/finish", animation = "115" } };
-        storyObject.SetActive(true);
-        ui.gameObject.SetActive(true);
-        return new GameObject("PageManager").AddComponent<Level6.FinishPageManager>();
+        var ui = UI<FinishUIController>();
+        ui.transform.parent.name = "Screen";
+        ui.name = "Canvas";
+        var view = Kit.Go("GameView").AddComponent<FinishGameViewController>();
+        view.nextSummary = Kit.Rect("Summary", ui.transform).gameObject.AddComponent<SummaryDisplayUI>();
+        view.nextSummary.items = new[] { Kit.Rect("Item", view.nextSummary.transform) };
+        view.nextSummary.btnSkip = Kit.Rect("Skip", view.nextSummary.transform, 300, -300).gameObject.AddComponent<Button>();
+        view.nextSummary.itemTime = 3f;
+        view.nextSummary.gameObject.SetActive(false);
+        view.story = Kit.Story<Level6.LevelStartStory>(view.transform, Kit.Skeleton("115"), ("Vo/finish", "115"));
+        view.story.gameObject.SetActive(true);
+        return Kit.Page<Level6.FinishPageManager>(ui, null);
     }
 
     static void OpenByTestPurchase()
@@ -99,10 +56,10 @@ public class LockedScenesTests
         Assert.Null(IapPopUp.Instance);
         Assert.Equal(-70, page.uiController.btnHome.anchoredPosition.y, 3);
 
-        Driver.Tap(new Vector3(3, 0, 0));
+        Kit.Tap(Kit.At("BellTool"));
         Driver.Run(0.6f);
         Assert.False(UnlockManager.instance.GetLevelDone(5));
-        Assert.True(Driver.RunUntil(() => Driver.LoadedScene == "MapPage", 1.5f));
+        Kit.Until(() => Driver.LoadedScene == "MapPage", 1.5f);
         Assert.True(UnlockManager.instance.GetLevelDone(5));
         Assert.Equal(new[] { "SendMessage OnToolBellClick has no receiver!" }, Driver.Errors);
     }
@@ -117,17 +74,16 @@ public class LockedScenesTests
         Driver.Run(0.5f);
         Assert.Equal(1, view.story.mainSkAnimation.timeScale);
         Assert.False(view.nextSummary.gameObject.activeSelf);
-        Driver.Run(2f);
-        Assert.True(view.nextSummary.gameObject.activeSelf);
+        Kit.Until(() => view.nextSummary.gameObject.activeSelf, 1f);
         Driver.Run(2.5f);
         Assert.Equal(-70, page.uiController.btnHome.anchoredPosition.y, 3);
 
-        Driver.Tap(new Vector3(3, -3, 0));
-        Assert.NotNull(GameObject.Find("BlockLayer2"));
+        Kit.Tap(Kit.At("Skip"));
+        Assert.True(Kit.Blocked);
         Assert.Equal(1, UnlockManager.instance.GetLvCompleteCount());
         Driver.Run(0.9f);
         Assert.Null(Driver.LoadedScene);
-        Assert.True(Driver.RunUntil(() => Driver.LoadedScene == "MapPage", 0.2f));
+        Kit.Until(() => Driver.LoadedScene == "MapPage", 0.2f);
         Assert.Empty(Driver.Errors);
     }
 
@@ -136,13 +92,12 @@ public class LockedScenesTests
     [InlineData(6)]
     public void WithoutAPurchaseTheSceneWaitsAtItsLock(int level)
     {
-        GamePageManager page = level == 5 ? Level5Scene() : Level6Scene();
+        BaseView view = level == 5 ? Level5Scene().gameViewController : Level6Scene().gameViewController;
         Driver.Run(1f);
-        Driver.Tap(new Vector3(-2, 0, 0));
+        Kit.Tap(Kit.At("Buy"));
         Messenger.Broadcast("event_unlock_content");
         Driver.Run(3f);
         Assert.NotNull(IapPopUp.Instance);
-        BaseView view = level == 5 ? ((Level5.LevelPageManager)page).gameViewController : ((Level6.FinishPageManager)page).gameViewController;
         Assert.False(view.preLoaded);
         Assert.Empty(Driver.Errors);
     }
