@@ -525,20 +525,19 @@ namespace Level2
 
         /// <summary>
         /// Stops the close-up animation when a brush tool ends, so it advances only while
-        /// scrubbing. "ToolBrush3" maps to the toilet view here, while its hover-out handler uses
-        /// the bathtub view.
+        /// scrubbing.
         /// </summary>
-        void OnToolEnd(CollisionTriggerTool tool)
+        void OnToolsEnd(CollisionTriggerTool tool)
         {
-            if (tool.name == "ToolBrush3")
+            if (tool.name == "Brush3Tool")
             {
-                cleanToiletView.GetComponentInChildren<Armature>().animator.speed = 0;
+                cleanBathtubView.GetComponentInChildren<Armature>().animator.speed = 0;
             }
-            else if (tool.name == "ToolBrush2")
+            else if (tool.name == "Brush2Tool")
             {
                 cleanWashbasinView.GetComponentInChildren<Armature>().animator.speed = 0;
             }
-            else if (tool.name == "ToolBrush1")
+            else if (tool.name == "Brush1Tool")
             {
                 cleanToiletView.GetComponentInChildren<Armature>().animator.speed = 0;
             }
