@@ -15,7 +15,8 @@ using Xunit;
 //   GameObject Go(string name, Transform parent = null, float x = 0, float y = 0, bool active = true)
 //   RectTransform Rect(string name, Transform parent, float x = 0, float y = 0, bool image = true, float w = 100, float h = 100)
 //   T UI<T>(Transform canvas, string[] barButtons, string[] iconGroups, int icons = 3)
-//       inactive "UI" with all BaseGameUIController.Awake looks up; icons "<K>Icon<i>"; Page() wakes it
+//       inactive "UI" with all BaseGameUIController.Awake looks up (hand tips let taps through);
+//       icons "<K>Icon<i>"; Page() wakes it
 //   CollisionTriggerTool Tool(Transform parent, string name, float x = 800, float y = 0, params string[] anims)
 //       "<X>Tool": UGUIDrag + CollisionTriggerTool + "Display"; anims → child "Armature"
 //   Armature Armature(string name, Transform parent, float x = 0, float y = 0, params string[] anims)
@@ -71,8 +72,12 @@ public static class Kit
     {
         var ui = Rect("UI", canvas, 0, 0, false, 1024, 768);
         ui.gameObject.SetActive(false);
-        Rect("HandUITip", ui).gameObject.SetActive(false);
-        Rect("HandClickTip", ui).gameObject.SetActive(false);
+        foreach (var tip in new[] { "HandUITip", "HandClickTip" })
+        {
+            var t = Rect(tip, ui);
+            t.GetComponent<Image>().raycastTarget = false;
+            t.gameObject.SetActive(false);
+        }
         var left = Rect("Left_Anchor", ui, -512, 0, false);
         var bar = Rect("FirstBar", left, -130, 0, false, 120, 600);
         var content = Rect("Content", bar, 0, 0, false, 120, 600);
