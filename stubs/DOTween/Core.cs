@@ -43,8 +43,16 @@ namespace DG.Tweening.Core
             foreach (var t in tweens.ToArray())
             {
                 if (t.killed) continue;
-                if (t.TargetGone) t.Kill();
-                else t.GoTo(t.elapsed + dt);
+                try
+                {
+                    if (t.TargetGone) t.Kill();
+                    else t.GoTo(t.elapsed + dt);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    t.Kill();
+                }
                 if (t.complete) t.Kill();
             }
         }
