@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using GameUtils;
 using UnityEngine;
 
 public class BaseView : MonoBehaviour
@@ -31,8 +32,6 @@ public class BaseView : MonoBehaviour
 
     protected IEnumerator DelayCallBack(float delay, Action callBack)
     {
-        yield return new WaitForSeconds(delay);
-        if (callBack != null)
-            callBack();
+        return Util.DelayCall(delay, callBack);
     }
 }
