@@ -22,7 +22,6 @@ public class AudioManager : MonoBehaviour
 
     List<AudioSource> m_Effects = new List<AudioSource>();
     Dictionary<string, AudioSource> m_Musics = new Dictionary<string, AudioSource>();
-    int m_StopCount;
 
     void Awake()
     {
@@ -34,7 +33,7 @@ public class AudioManager : MonoBehaviour
         var clip = Resources.Load<AudioClip>(path);
         if (delay > 0)
         {
-            StartCoroutine(PlayLater(clip, volume, delay, m_StopCount));
+            StartCoroutine(PlayLater(clip, volume, delay));
             return null;
         }
         return Play(clip, volume);
@@ -45,11 +44,10 @@ public class AudioManager : MonoBehaviour
         return Play(clip, 1f);
     }
 
-    IEnumerator PlayLater(AudioClip clip, float volume, float delay, int stopCount)
+    IEnumerator PlayLater(AudioClip clip, float volume, float delay)
     {
         yield return new WaitForSeconds(delay);
-        if (stopCount == m_StopCount)
-            Play(clip, volume);
+        Play(clip, volume);
     }
 
     AudioSource Play(AudioClip clip, float volume)
@@ -88,12 +86,9 @@ public class AudioManager : MonoBehaviour
             source.Stop();
     }
 
-    /// <summary>
-    /// Stops every effect, including delayed ones not yet started; music only when stopMusic.
-    /// </summary>
     public void StopAll(bool stopMusic)
     {
-        m_StopCount++;
+        StopAllCoroutines();
         foreach (var source in m_Effects)
             source.Stop();
         if (stopMusic)
