@@ -10,7 +10,6 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
     public UnityEvent onClickEvent = new UnityEvent();
 
     public bool locked;
-    public GameObject lockIcon;
 
     public void OnPointerClick(PointerEventData eventData)
     {
@@ -25,7 +24,5 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
     public void Unlock(bool withEffect)
     {
         locked = false;
-        if (lockIcon)
-            lockIcon.SetActive(false);
     }
 }
