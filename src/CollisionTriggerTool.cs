@@ -100,12 +100,9 @@ public class CollisionTriggerTool : BaseTool
                 hoverParticle.Play();
             onHoverCollisionsEvt.Invoke();
         }
-        else if (m_Hovering)
+        else
         {
-            m_Hovering = false;
-            if (hoverParticle)
-                hoverParticle.Stop();
-            onHoverOutCollisionsEvt.Invoke();
+            HoverOut();
         }
     }
 
@@ -113,13 +110,17 @@ public class CollisionTriggerTool : BaseTool
     {
         if (dragingParticle)
             dragingParticle.Stop();
-        if (m_Hovering)
-        {
-            m_Hovering = false;
-            if (hoverParticle)
-                hoverParticle.Stop();
-            onHoverOutCollisionsEvt.Invoke();
-        }
+        HoverOut();
         base.DragEnded();
+    }
+
+    void HoverOut()
+    {
+        if (!m_Hovering)
+            return;
+        m_Hovering = false;
+        if (hoverParticle)
+            hoverParticle.Stop();
+        onHoverOutCollisionsEvt.Invoke();
     }
 }
