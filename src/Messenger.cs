@@ -29,8 +29,7 @@ public static class Messenger
             return;
         foreach (Action listener in listeners.GetInvocationList())
         {
-            var owner = listener.Target as UnityEngine.Object;
-            if (listener.Target is UnityEngine.Object && owner == null)
+            if (listener.Target is UnityEngine.Object owner && owner == null)
                 RemoveListener(eventType, listener);
             else
                 listener();
