@@ -23,8 +23,6 @@ public class BaseView : MonoBehaviour
 
     protected virtual void PreLoadComplete()
     {
-        if (preLoaded)
-            return;
         preLoaded = true;
         if (OnPreloaded != null)
             OnPreloaded();
