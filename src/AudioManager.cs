@@ -1,5 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
+using GameUtils;
 using UnityEngine;
 
 public class AudioManager : MonoBehaviour
@@ -33,7 +33,7 @@ public class AudioManager : MonoBehaviour
         var clip = Resources.Load<AudioClip>(path);
         if (delay > 0)
         {
-            StartCoroutine(PlayLater(clip, volume, delay));
+            StartCoroutine(Util.DelayCall(delay, () => Play(clip, volume)));
             return null;
         }
         return Play(clip, volume);
@@ -42,12 +42,6 @@ public class AudioManager : MonoBehaviour
     public AudioSource PlaySoundEffect(AudioClip clip)
     {
         return Play(clip, 1f);
-    }
-
-    IEnumerator PlayLater(AudioClip clip, float volume, float delay)
-    {
-        yield return new WaitForSeconds(delay);
-        Play(clip, volume);
     }
 
     AudioSource Play(AudioClip clip, float volume)
