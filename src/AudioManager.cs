@@ -1,5 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
+using GameUtils;
 using UnityEngine;
 
 public class AudioManager : MonoBehaviour
@@ -22,7 +22,6 @@ public class AudioManager : MonoBehaviour
 
     List<AudioSource> m_Effects = new List<AudioSource>();
     Dictionary<string, AudioSource> m_Musics = new Dictionary<string, AudioSource>();
-    int m_StopCount;
 
     void Awake()
     {
@@ -34,7 +33,7 @@ public class AudioManager : MonoBehaviour
         var clip = Resources.Load<AudioClip>(path);
         if (delay > 0)
         {
-            StartCoroutine(PlayLater(clip, volume, delay, m_StopCount));
+            StartCoroutine(Util.DelayCall(delay, () => Play(clip, volume)));
             return null;
         }
         return Play(clip, volume);
@@ -43,13 +42,6 @@ public class AudioManager : MonoBehaviour
     public AudioSource PlaySoundEffect(AudioClip clip)
     {
         return Play(clip, 1f);
-    }
-
-    IEnumerator PlayLater(AudioClip clip, float volume, float delay, int stopCount)
-    {
-        yield return new WaitForSeconds(delay);
-        if (stopCount == m_StopCount)
-            Play(clip, volume);
     }
 
     AudioSource Play(AudioClip clip, float volume)
@@ -88,12 +80,9 @@ public class AudioManager : MonoBehaviour
             source.Stop();
     }
 
-    /// <summary>
-    /// Stops every effect, including delayed ones not yet started; music only when stopMusic.
-    /// </summary>
     public void StopAll(bool stopMusic)
     {
-        m_StopCount++;
+        StopAllCoroutines();
         foreach (var source in m_Effects)
             source.Stop();
         if (stopMusic)
