@@ -19,6 +19,9 @@ public class LevelStoryBase : MonoBehaviour
     public event Action OnStoryEnd;
     public event Action<SkeletonAnimation, string> OnPlayAnimationCallBack;
 
+    bool m_SkipLine;
+    bool m_SkipAll;
+
     protected virtual void Awake()
     {
     }
@@ -29,6 +32,8 @@ public class LevelStoryBase : MonoBehaviour
 
     public virtual void StartStory()
     {
+        m_SkipLine = false;
+        m_SkipAll = false;
         ReadData();
     }
 
@@ -42,15 +47,19 @@ public class LevelStoryBase : MonoBehaviour
 
     protected virtual IEnumerator StartDialogue()
     {
-        foreach (var data in SoundDatas)
+        for (int i = 0; i < SoundDatas.Count && !m_SkipAll; i++)
         {
+            var data = SoundDatas[i];
+            m_SkipLine = false;
             var voice = string.IsNullOrEmpty(data.filePath) ? null : AudioManager.Instance.PlaySoundEffect(data.filePath);
             CheckRoleAnimation(data);
             float length = Math.Max(voice ? voice.clip.length : 0f, AnimationLength(data.animation));
-            for (float t = 0; t < length; t += Time.deltaTime)
+            for (float t = 0; t < length && !m_SkipLine && !m_SkipAll; t += Time.deltaTime)
             {
                 yield return null;
             }
+            if (voice && (m_SkipLine || m_SkipAll))
+                voice.Stop();
         }
         OnStoryFinish();
     }
@@ -87,10 +96,12 @@ public class LevelStoryBase : MonoBehaviour
 
     public virtual void Skip()
     {
+        m_SkipLine = true;
     }
 
     public virtual void SkipAll()
     {
+        m_SkipAll = true;
     }
 
     protected virtual void OnStoryFinish()
