@@ -28,7 +28,8 @@ public class BaseGameViewController : BaseView
     }
 
     /// <summary>
-    /// Tool i gets every collider under this view whose name contains targetKeys[i].
+    /// Tool i gets every collider under this view whose name contains targetKeys[i], with their
+    /// "Arrow" children as drag tips.
     /// </summary>
     protected void SetupCollisionTriggerToolTarget(string[] toolNames, string[] targetKeys)
     {
@@ -43,6 +44,7 @@ public class BaseGameViewController : BaseView
             }
             var tool = drag.GetComponent<CollisionTriggerTool>();
             tool.colliders = targets.Where(target => target.name.Contains(targetKeys[i])).ToArray();
+            tool.draggingTips = tool.colliders.Select(target => target.transform.Find("Arrow")).Where(tip => tip != null).ToArray();
         }
     }
 
