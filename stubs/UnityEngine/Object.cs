@@ -122,7 +122,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
@@ -144,7 +143,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour m && m.awoken && go.activeInHierarchy) m.Call(value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => on && go.activeInHierarchy;
+        internal bool isActiveAndEnabled => on && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -200,21 +199,18 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() => Driver.StopAll(this);
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float s;
         public WaitForSeconds(float seconds) { s = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new();
