@@ -201,7 +201,7 @@ namespace UnityEngine
             foreach (var c in comps.ToArray())
                 if (c is MonoBehaviour m && m.awoken && !m.dead) m.Call("OnDestroy");
             foreach (var k in tr.kids.ToArray()) k.go.Doom();
-            foreach (var c in comps) { c.dead = true; c.Removed(); }
+            foreach (var c in comps) c.dead = true;
             dead = true;
         }
     }

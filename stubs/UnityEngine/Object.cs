@@ -103,7 +103,6 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
 
         internal virtual void Added() { }
-        internal virtual void Removed() { }
         internal virtual void Tick(float dt) { }
 
         internal void Remove()
@@ -117,7 +116,6 @@ namespace UnityEngine
             }
             dead = true;
             go.comps.Remove(this);
-            Removed();
         }
 
         public T GetComponent<T>() => go.GetComponent<T>();
