@@ -208,7 +208,7 @@ namespace UnityEngine
             Step();
         }
 
-        public static GameObject Asset(string name) => new GameObject(name, Assets.transform, null);
+        public static GameObject Asset(string name) => new GameObject(name, Assets.transform, false);
 
         public static void RegisterResource(string path, Object asset) => Resources.assets[path] = asset;
 

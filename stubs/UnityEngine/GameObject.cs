@@ -10,29 +10,26 @@ namespace UnityEngine
         internal readonly List<Component> comps = new();
         Transform tr;
         internal bool self = true, ddol;
-        int _layer;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, (Transform)null, null) { }
-        public GameObject(string name, params Type[] components) : this(name, (Transform)null, components) { }
+        public GameObject(string name) : this(name, null, false) { }
 
-        internal GameObject(string name, Transform parent, Type[] components)
+        internal GameObject(string name, Transform parent, bool rect)
         {
             this.name = name;
-            tr = components != null && Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
+            tr = rect ? new RectTransform() : new Transform();
             tr.go = this;
             comps.Add(tr);
             Driver.objects.Add(this);
             tr.Attach(parent);
-            if (components != null) foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => tr;
         public GameObject gameObject => this;
-        public int layer { get => _layer; set => _layer = value; }
+        public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => self;
-        public bool activeInHierarchy => self && (tr.p is null || tr.p.go.activeInHierarchy);
+        internal bool activeInHierarchy => self && (tr.p is null || tr.p.go.activeInHierarchy);
         internal bool IsAsset => tr.Root == Driver.Assets.tr;
 
         public void SetActive(bool value)
@@ -66,13 +63,11 @@ namespace UnityEngine
             comps[0] = tr = r;
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-
-        public Component AddComponent(Type t)
+        public T AddComponent<T>() where T : Component
         {
-            if (typeof(UIBehaviour).IsAssignableFrom(t) || t == typeof(RectTransform)) EnsureRect();
-            if (typeof(Transform).IsAssignableFrom(t)) return tr;
-            var c = (Component)Activator.CreateInstance(t, true);
+            if (typeof(UIBehaviour).IsAssignableFrom(typeof(T)) || typeof(T) == typeof(RectTransform)) EnsureRect();
+            if (tr is T same) return same;
+            var c = (T)Activator.CreateInstance(typeof(T), true);
             c.go = this;
             comps.Add(c);
             c.Added();
@@ -90,15 +85,14 @@ namespace UnityEngine
             return default;
         }
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive)
+        public T GetComponentInChildren<T>()
         {
-            if (!includeInactive && !activeInHierarchy) return default;
+            if (!activeInHierarchy) return default;
             var t = GetComponent<T>();
             if (t != null) return t;
             foreach (var k in tr.kids)
             {
-                t = k.go.GetComponentInChildren<T>(includeInactive);
+                t = k.go.GetComponentInChildren<T>();
                 if (t != null) return t;
             }
             return default;
@@ -115,7 +109,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var r = new List<T>();
@@ -130,9 +123,7 @@ namespace UnityEngine
             foreach (var k in tr.kids) k.go.Collect(r, all);
         }
 
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        internal void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
             foreach (var c in comps.ToArray()) if (c is MonoBehaviour m && !m.dead) any |= m.Call(methodName, value);
@@ -169,7 +160,7 @@ namespace UnityEngine
 
         internal GameObject CloneTree(Transform parent, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(name, parent, tr is RectTransform ? new[] { typeof(RectTransform) } : null) { self = self, _layer = _layer, tag = tag };
+            var g = new GameObject(name, parent, tr is RectTransform) { self = self, layer = layer, tag = tag };
             map[this] = g;
             map[tr] = g.tr;
             g.tr.lp = tr.lp; g.tr.lr = tr.lr; g.tr.ls = tr.ls;
