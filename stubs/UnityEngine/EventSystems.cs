@@ -60,7 +60,7 @@ namespace UnityEngine.EventSystems
                         if (c is Graphic g && g.enabled && g.raycastTarget && r.Contains(world)) { hit = t.go; break; }
                 foreach (var k in t.kids) Visit(k);
             }
-            foreach (var r in Driver.roots.ToArray()) if (!r.dead && r != Driver.Assets.transform) Visit(r);
+            foreach (var r in Driver.roots.ToArray()) if (!r.dead) Visit(r);
             return hit;
         }
 

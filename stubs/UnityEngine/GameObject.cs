@@ -30,7 +30,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => self;
         internal bool activeInHierarchy => self && (tr.p is null || tr.p.go.activeInHierarchy);
-        internal bool IsAsset => tr.Root == Driver.Assets.tr;
 
         public void SetActive(bool value)
         {
@@ -137,17 +136,6 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var r in Driver.roots)
-                    if (r.name == parts[0] && r.go.activeInHierarchy && !r.go.IsAsset)
-                    {
-                        var f = r.Find(parts[1]);
-                        if (f && f.go.activeInHierarchy) return f.go;
-                    }
-                return null;
-            }
             foreach (var g in Driver.objects) if (!g.dead && g.name == name && g.activeInHierarchy) return g;
             return null;
         }

@@ -54,7 +54,7 @@ namespace UnityEngine
         {
             var r = new List<T>();
             foreach (var g in Driver.objects)
-                if (!g.dead && !g.IsAsset && g.activeInHierarchy)
+                if (!g.dead && g.activeInHierarchy)
                 {
                     if (g is T t) r.Add(t);
                     foreach (var c in g.comps) if (c is T ct && !c.dead) r.Add(ct);
