@@ -24,16 +24,16 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position { get => p is null ? lp : p.TransformPoint(lp); set => lp = p is null ? value : p.InverseTransformPoint(value); }
         public Quaternion rotation { get => p is null ? lr : p.rotation * lr; set => lr = p is null ? value : Quaternion.Inverse(p.rotation) * value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        internal Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => p is null ? ls : Vector3.Scale(p.lossyScale, ls);
 
-        public Vector3 TransformPoint(Vector3 v)
+        internal Vector3 TransformPoint(Vector3 v)
         {
             v = lp + lr * Vector3.Scale(ls, v);
             return p is null ? v : p.TransformPoint(v);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 v)
+        internal Vector3 InverseTransformPoint(Vector3 v)
         {
             if (p is not null) v = p.InverseTransformPoint(v);
             v = Quaternion.Inverse(lr) * (v - lp);
@@ -67,14 +67,12 @@ namespace UnityEngine
         public int childCount => kids.Count;
         public Transform GetChild(int index) => kids[index];
         public int GetSiblingIndex() => Siblings.IndexOf(this);
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             var s = Siblings;
             s.Remove(this);
-            s.Insert(System.Math.Clamp(index, 0, s.Count), this);
+            s.Add(this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
         public Transform Find(string n)
         {
