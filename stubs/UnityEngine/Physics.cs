@@ -23,7 +23,7 @@ namespace UnityEngine
             return new Vector2((d.x * c - d.y * n) / s.x, (d.x * n + d.y * c) / s.y);
         }
 
-        public bool OverlapPoint(Vector2 point) => Inside(ToLocal(point) - offset);
+        internal bool OverlapPoint(Vector2 point) => Inside(ToLocal(point) - offset);
 
         internal (Vector2 min, Vector2 max) Bounds()
         {
@@ -62,7 +62,7 @@ namespace UnityEngine
 
     public sealed class CircleCollider2D : Collider2D
     {
-        public float radius { get; set; } = 0.5f;
+        internal float radius { get; set; } = 0.5f;
         internal override void Added() { base.Added(); var s = SpriteSize(); radius = Math.Max(s.x, s.y) / 2; }
         internal override bool Inside(Vector2 l)
         {
@@ -119,7 +119,7 @@ namespace UnityEngine
 
     public sealed class Rigidbody2D : Component
     {
-        public Vector2 velocity { get; set; }
+        internal Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
         public float gravityScale { get; set; } = 1;
         public RigidbodyType2D bodyType { get; set; }
@@ -140,13 +140,6 @@ namespace UnityEngine
         const int DefaultRaycastLayers = ~4;
         internal static readonly Vector2 gravity = new Vector2(0, -9.81f);
         static readonly HashSet<long> touching = new();
-
-        public static Collider2D OverlapPoint(Vector2 point) => OverlapPoint(point, DefaultRaycastLayers);
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask)
-        {
-            var all = OverlapPointAll(point, layerMask);
-            return all.Length > 0 ? all[0] : null;
-        }
 
         public static Collider2D[] OverlapPointAll(Vector2 point) => OverlapPointAll(point, DefaultRaycastLayers);
         public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask)
