@@ -127,7 +127,6 @@ namespace UnityEngine
 
         internal void Integrate(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static || !go.activeInHierarchy) return;
             if (bodyType == RigidbodyType2D.Dynamic) velocity += Physics2D.gravity * gravityScale * dt;
             var t = transform;
             t.position += (Vector3)(velocity * dt);
@@ -152,14 +151,14 @@ namespace UnityEngine
 
         internal static void Simulate(float dt)
         {
-            foreach (var b in Driver.bodies.ToArray()) if (!b.dead) b.Integrate(dt);
-            if (Driver.bodies.Count == 0 && touching.Count == 0) return;
+            var moving = Driver.bodies.FindAll(b => !b.dead && b.go.activeInHierarchy && b.bodyType != RigidbodyType2D.Static);
+            foreach (var b in moving) b.Integrate(dt);
+            if (moving.Count == 0 && touching.Count == 0) return;
             var now = new HashSet<long>();
             var live = Driver.colliders.FindAll(c => c.Live);
             var boxes = new Dictionary<Collider2D, (Vector2 min, Vector2 max)>();
-            foreach (var b in Driver.bodies.ToArray())
+            foreach (var b in moving)
             {
-                if (b.dead || !b.go.activeInHierarchy || b.bodyType == RigidbodyType2D.Static) continue;
                 foreach (var c in b.GetComponentsInChildren<Collider2D>())
                 {
                     if (!c.Live || c.GetComponentInParent<Rigidbody2D>() != b) continue;
