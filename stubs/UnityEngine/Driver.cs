@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Collider2D> colliders = new();
         internal static readonly List<Rigidbody2D> bodies = new();
         internal static readonly List<Component> ticking = new();
-        internal static readonly List<LayoutGroup> layouts = new();
+        internal static readonly List<VerticalLayoutGroup> layouts = new();
         internal static string pendingScene;
         internal static Action<float> TweenUpdate;
         internal static Action OnReset;

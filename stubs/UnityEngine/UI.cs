@@ -28,9 +28,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
     }
 
-    public class Selectable : UIBehaviour { }
-
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : UIBehaviour, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
@@ -40,7 +38,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : UIBehaviour, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -99,33 +97,27 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
-        public Vector2 normalizedPosition { get; set; }
+        internal Vector2 normalizedPosition { get; set; }
     }
 
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        internal override void Added() => Driver.layouts.Add(this);
-        internal abstract void Layout();
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
     {
         public float spacing { get; set; }
-        internal bool vertical;
-        internal override void Layout()
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        internal override void Added() => Driver.layouts.Add(this);
+
+        internal void Layout()
         {
-            var size = ((RectTransform)transform).sizeDelta;
-            float at = vertical ? size.y / 2 : -size.x / 2;
+            float at = ((RectTransform)transform).sizeDelta.y / 2;
             foreach (Transform k in transform)
             {
                 if (!k.go.activeSelf || !(k is RectTransform r)) continue;
-                var s = r.sizeDelta;
-                if (vertical) { r.anchoredPosition = new Vector2(0, at - s.y / 2); at -= s.y + spacing; }
-                else { r.anchoredPosition = new Vector2(at + s.x / 2, 0); at += s.x + spacing; }
+                r.anchoredPosition = new Vector2(0, at - r.sizeDelta.y / 2);
+                at -= r.sizeDelta.y + spacing;
             }
         }
     }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { public VerticalLayoutGroup() { vertical = true; } }
 }
