@@ -32,10 +32,7 @@ namespace UnityEngine.UI
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled) onClick.Invoke();
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => onClick.Invoke();
     }
 
     public class Toggle : UIBehaviour, IPointerClickHandler
@@ -77,10 +74,7 @@ namespace UnityEngine.UI
         protected virtual void OnEnable() { if (m_Group && !m_Group.toggles.Contains(this)) m_Group.toggles.Add(this); }
         protected virtual void OnDisable() { if (m_Group) m_Group.toggles.Remove(this); }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled) isOn = !isOn;
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => isOn = !isOn;
     }
 
     public class ToggleGroup : UIBehaviour
