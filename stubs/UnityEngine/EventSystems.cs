@@ -5,21 +5,19 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 
     public abstract class UIBehaviour : MonoBehaviour { }
 
     public class PointerEventData
     {
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
+        internal Vector2 pressPosition { get; set; }
     }
 
     public class EventSystem : MonoBehaviour
@@ -102,7 +100,6 @@ namespace UnityEngine.EventSystems
         {
             if (data == null) return;
             Vector2 p = Input.pos;
-            data.delta = p - data.position;
             data.position = p;
             if (!drag) return;
             if (!dragging && Vector2.Distance(p, data.pressPosition) >= DragThreshold)
@@ -119,7 +116,6 @@ namespace UnityEngine.EventSystems
         {
             if (data == null) return;
             data.position = Input.pos;
-            data.delta = Vector2.zero;
             Execute<IPointerUpHandler>(press, h => h.OnPointerUp(data));
             if (press && eligible && Handler<IPointerClickHandler>(Raycast(Input.pos)) == press)
                 Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data));
