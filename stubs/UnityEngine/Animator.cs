@@ -47,7 +47,7 @@ namespace UnityEngine
 
         internal override void Tick(float dt)
         {
-            if (isActiveAndEnabled) t += Time.deltaTime * speed;
+            if (isActiveAndEnabled) t += dt * speed;
         }
     }
 }

@@ -54,7 +54,6 @@ namespace UnityEngine
             pendingScene = LoadedScene = null;
             Time.clock = Time.deltaTime = 0;
             Time.frameCount = 0;
-            Time.timeScale = 1;
             Input.pos = Vector3.zero;
             Input.held = Input.down = Input.up = false;
             Random.rng = new System.Random(1);
@@ -71,7 +70,7 @@ namespace UnityEngine
         public static void Step(float dt = 1 / 30f)
         {
             Time.frameCount++;
-            Time.deltaTime = dt * Time.timeScale;
+            Time.deltaTime = dt;
             Time.clock += Time.deltaTime;
             foreach (var l in layouts.ToArray()) if (!l.dead && l.isActiveAndEnabled) l.Layout();
             Input.down = Input.up = false;

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float time => (float)clock;
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1;
     }
 
     public static class Debug
