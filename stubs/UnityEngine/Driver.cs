@@ -149,19 +149,16 @@ namespace UnityEngine
             return done();
         }
 
-        internal static Vector3 ToWorld(Vector3 screen)
+        // Without a main camera the pointer maps as through the one the scene builders make.
+        static (Vector3 at, float unit) View()
         {
             var cam = Camera.main;
-            if (cam) return cam.ScreenToWorldPoint(screen);
-            return new Vector3((screen.x - ScreenWidth / 2f) / 100, (screen.y - ScreenHeight / 2f) / 100, screen.z - 10);
+            return cam ? (cam.transform.position, cam.Unit) : (new Vector3(0, 0, -10), 0.01f);
         }
 
-        static Vector3 ToScreen(Vector3 world)
-        {
-            var cam = Camera.main;
-            if (cam) return cam.WorldToScreenPoint(world);
-            return new Vector3(world.x * 100 + ScreenWidth / 2f, world.y * 100 + ScreenHeight / 2f, world.z + 10);
-        }
+        internal static Vector3 ToWorld(Vector3 screen) { var (at, unit) = View(); return Camera.ToWorld(screen, at, unit); }
+
+        static Vector3 ToScreen(Vector3 world) { var (at, unit) = View(); return Camera.ToScreen(world, at, unit); }
 
         public static void PointerTo(Vector3 world) => pointer.Add(() =>
         {

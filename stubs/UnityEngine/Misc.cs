@@ -54,19 +54,15 @@ namespace UnityEngine
             }
         }
 
-        float Unit => 2 * orthographicSize / Driver.ScreenHeight;
+        internal float Unit => 2 * orthographicSize / Driver.ScreenHeight;
 
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            var c = transform.position;
-            return new Vector3(c.x + (position.x - Driver.ScreenWidth / 2f) * Unit, c.y + (position.y - Driver.ScreenHeight / 2f) * Unit, c.z + position.z);
-        }
+        public Vector3 ScreenToWorldPoint(Vector3 position) => ToWorld(position, transform.position, Unit);
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            var c = transform.position;
-            return new Vector3((position.x - c.x) / Unit + Driver.ScreenWidth / 2f, (position.y - c.y) / Unit + Driver.ScreenHeight / 2f, position.z - c.z);
-        }
+        internal static Vector3 ToWorld(Vector3 s, Vector3 c, float unit) =>
+            new Vector3(c.x + (s.x - Driver.ScreenWidth / 2f) * unit, c.y + (s.y - Driver.ScreenHeight / 2f) * unit, c.z + s.z);
+
+        internal static Vector3 ToScreen(Vector3 w, Vector3 c, float unit) =>
+            new Vector3((w.x - c.x) / unit + Driver.ScreenWidth / 2f, (w.y - c.y) / unit + Driver.ScreenHeight / 2f, w.z - c.z);
     }
 
     public static class Resources
