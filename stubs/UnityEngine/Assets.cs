@@ -23,22 +23,20 @@ namespace UnityEngine
         Color[] Px => px ??= new Color[width * height];
         public Color GetPixel(int x, int y) => Px[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) Px[y * width + x] = color; }
-        public void Apply() { }
     }
 
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
-        public Texture2D texture { get; private set; }
         internal Vector2 pivot;
-        internal float pixelsPerUnit = 100;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+            new Sprite { rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
 
         internal Vector2[] Outline()
         {
-            float u = pixelsPerUnit, x0 = -pivot.x / u, y0 = -pivot.y / u, x1 = x0 + rect.width / u, y1 = y0 + rect.height / u;
+            const float u = 100;
+            float x0 = -pivot.x / u, y0 = -pivot.y / u, x1 = x0 + rect.width / u, y1 = y0 + rect.height / u;
             return new[] { new Vector2(x0, y0), new Vector2(x1, y0), new Vector2(x1, y1), new Vector2(x0, y1) };
         }
     }
@@ -55,11 +53,11 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public float length { get; internal set; }
+        internal float length { get; set; }
     }
 
     public class RuntimeAnimatorController : Object
     {
-        public AnimationClip[] animationClips { get; internal set; }
+        internal AnimationClip[] animationClips { get; set; }
     }
 }
