@@ -3,10 +3,7 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string state;
-        public float length { get; internal set; }
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) => name == state;
     }
 
     public sealed class Animator : Behaviour
@@ -20,7 +17,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => ctrl;
-            set { ctrl = value; if (state == null && ctrl && ctrl.animationClips.Length > 0) Play(ctrl.animationClips[0].name); }
+            set { ctrl = value; if (state == null && ctrl && ctrl.animationClips.Length > 0) Play(ctrl.animationClips[0].name, 0, 0); }
         }
 
         float Length
@@ -32,7 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public void Play(string stateName) => Play(stateName, 0, 0);
         public void Play(string stateName, int layer, float normalizedTime)
         {
             state = stateName;
@@ -42,7 +38,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             float l = Length;
-            return new AnimatorStateInfo { state = state, length = l, normalizedTime = l > 0 ? t / l : 0 };
+            return new AnimatorStateInfo { normalizedTime = l > 0 ? t / l : 0 };
         }
 
         internal override void Tick(float dt)
