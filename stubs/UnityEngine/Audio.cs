@@ -18,11 +18,6 @@ namespace UnityEngine
             Driver.Print("[sound] play " + clip.name);
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-            if (clip) Driver.Print("[sound] play " + clip.name);
-        }
-
         public void Stop()
         {
             if (isPlaying && clip) Driver.Print("[sound] stop " + clip.name);
