@@ -95,7 +95,7 @@ namespace UnityEngine
             {
                 var o = doomed[0];
                 doomed.RemoveAt(0);
-                if (o is GameObject g) g.Kill(true); else if (!o.dead && o is Component c) c.Remove();
+                Object.DestroyImmediate(o);
             }
             if (pendingScene != null) LoadScene();
             Compact();
