@@ -134,10 +134,7 @@ namespace UnityEngine
             if (scenes.TryGetValue(name, out var build)) build();
         }
 
-        public static void Run(float seconds, float dt = 1 / 30f)
-        {
-            for (int i = 0, n = (int)Math.Ceiling(seconds / dt - 1e-3); i < n; i++) Step(dt);
-        }
+        public static void Run(float seconds, float dt = 1 / 30f) => RunUntil(() => false, seconds, dt);
 
         public static bool RunUntil(Func<bool> done, float maxSeconds, float dt = 1 / 30f)
         {
