@@ -20,7 +20,7 @@ namespace DG.Tweening.Plugins
             new Tweener(target, duration, t =>
             {
                 Vector3 s = get(), e = t.relative ? s + end : angles ? s + new Vector3(Turn(end.x - s.x), Turn(end.y - s.y), Turn(end.z - s.z)) : end;
-                return f => set(Lerp(s, e, f));
+                return f => set(Vector3.LerpUnclamped(s, e, f));
             });
 
         internal static Tweener Text(UnityEngine.UI.Text target, string end, float duration) =>
@@ -33,9 +33,6 @@ namespace DG.Tweening.Plugins
                 Vector3[] points = options.Points(duration);
                 return f => set(s + LinearDecoder.GetPoint(points, f));
             }).SetEase(Ease.Linear);
-
-        internal static Vector3 Lerp(Vector3 a, Vector3 b, float f) =>
-            new Vector3(a.x + (b.x - a.x) * f, a.y + (b.y - a.y) * f, a.z + (b.z - a.z) * f);
 
         static float Turn(float degrees) => ((degrees % 360 + 540) % 360) - 180;
     }
@@ -72,7 +69,7 @@ namespace DG.Tweening.Plugins.Core.PathCore
         {
             float p = f * (points.Length - 1);
             int i = Math.Min((int)p, points.Length - 2);
-            return TweenPlugins.Lerp(points[i], points[i + 1], p - i);
+            return Vector3.LerpUnclamped(points[i], points[i + 1], p - i);
         }
     }
 }
