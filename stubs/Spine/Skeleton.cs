@@ -67,12 +67,12 @@ namespace Spine
 
     public abstract class Attachment
     {
-        public string Name { get; }
+        internal string Name { get; }
 
         protected Attachment(string name) { Name = name; }
     }
 
-    public class RegionAttachment : Attachment
+    internal class RegionAttachment : Attachment
     {
         internal RegionAttachment(string name) : base(name) { }
     }

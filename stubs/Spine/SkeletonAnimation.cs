@@ -8,7 +8,7 @@ namespace Spine.Unity
     {
         // Not Spine API: the shared data a scene builder gives through SetSkeletonData; a copy made by
         // Instantiate shares it and builds its own skeleton and state in Awake.
-        public SkeletonData skeletonData;
+        internal SkeletonData skeletonData;
         [NonSerialized] public Skeleton skeleton;
 
         protected virtual void Awake()
