@@ -11,24 +11,23 @@ namespace UnityEngine.Events
     {
         internal readonly List<System.Delegate> calls = new();
         public void RemoveAllListeners() => calls.Clear();
-        internal void Add(System.Delegate d) => calls.Add(d);
     }
 
     public class UnityEvent : UnityEventBase
     {
-        public void AddListener(UnityAction call) => Add(call);
+        public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() { foreach (UnityAction c in calls.ToArray()) c(); }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in calls.ToArray()) c(arg0); }
     }
 
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in calls.ToArray()) c(arg0, arg1); }
     }
 }
