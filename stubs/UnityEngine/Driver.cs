@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = dt;
-            Time.clock += Time.deltaTime;
+            Time.clock += dt;
             foreach (var l in layouts.ToArray()) if (!l.dead && l.isActiveAndEnabled) l.Layout();
             Input.down = Input.up = false;
             foreach (var a in pointer.ToArray()) a();
@@ -88,8 +88,8 @@ namespace UnityEngine
             }
             Resume(false);
             foreach (var c in ticking.ToArray()) if (!c.dead) c.Tick(dt);
-            TweenUpdate?.Invoke(Time.deltaTime);
-            Physics2D.Simulate(Time.deltaTime);
+            TweenUpdate?.Invoke(dt);
+            Physics2D.Simulate(dt);
             Resume(true);
             while (doomed.Count > 0)
             {
