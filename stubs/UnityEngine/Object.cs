@@ -160,8 +160,6 @@ namespace UnityEngine
             return msgs[(type, name)] = r;
         }
 
-        internal bool Has(string name) => Find(GetType(), name) != null;
-
         internal bool Call(string name, object arg = null)
         {
             var msg = Find(GetType(), name);
