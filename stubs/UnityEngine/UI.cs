@@ -39,8 +39,8 @@ namespace UnityEngine.UI
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
+        bool m_IsOn;
+        ToggleGroup m_Group;
 
         public ToggleGroup group
         {
