@@ -1,4 +1,4 @@
-// Stands in for UnityEngine's static services: Time, Debug, Input, Camera, Resources, PlayerPrefs, Application.
+// Stands in for UnityEngine's static services: Time, Debug, Screen, Input, Camera, Resources, PlayerPrefs, Application.
 using System;
 using System.Collections.Generic;
 using System.IO;
