@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Collider2D> colliders = new();
         internal static readonly List<Rigidbody2D> bodies = new();
         internal static readonly List<Component> ticking = new();
-        internal static readonly List<LayoutGroup> layouts = new();
+        internal static readonly List<VerticalLayoutGroup> layouts = new();
         internal static string pendingScene;
         internal static Action<float> TweenUpdate;
         internal static Action OnReset;
@@ -54,7 +54,6 @@ namespace UnityEngine
             pendingScene = LoadedScene = null;
             Time.clock = Time.deltaTime = 0;
             Time.frameCount = 0;
-            Time.timeScale = 1;
             Input.pos = Vector3.zero;
             Input.held = Input.down = Input.up = false;
             Random.rng = new System.Random(1);
@@ -71,8 +70,8 @@ namespace UnityEngine
         public static void Step(float dt = 1 / 30f)
         {
             Time.frameCount++;
-            Time.deltaTime = dt * Time.timeScale;
-            Time.clock += Time.deltaTime;
+            Time.deltaTime = dt;
+            Time.clock += dt;
             foreach (var l in layouts.ToArray()) if (!l.dead && l.isActiveAndEnabled) l.Layout();
             Input.down = Input.up = false;
             foreach (var a in pointer.ToArray()) a();
@@ -89,14 +88,14 @@ namespace UnityEngine
             }
             Resume(false);
             foreach (var c in ticking.ToArray()) if (!c.dead) c.Tick(dt);
-            TweenUpdate?.Invoke(Time.deltaTime);
-            Physics2D.Simulate(Time.deltaTime);
+            TweenUpdate?.Invoke(dt);
+            Physics2D.Simulate(dt);
             Resume(true);
             while (doomed.Count > 0)
             {
                 var o = doomed[0];
                 doomed.RemoveAt(0);
-                if (o is GameObject g) g.Kill(true); else if (!o.dead && o is Component c) c.Remove();
+                Object.DestroyImmediate(o);
             }
             if (pendingScene != null) LoadScene();
             Compact();
@@ -135,10 +134,7 @@ namespace UnityEngine
             if (scenes.TryGetValue(name, out var build)) build();
         }
 
-        public static void Run(float seconds, float dt = 1 / 30f)
-        {
-            for (int i = 0, n = (int)Math.Ceiling(seconds / dt - 1e-3); i < n; i++) Step(dt);
-        }
+        public static void Run(float seconds, float dt = 1 / 30f) => RunUntil(() => false, seconds, dt);
 
         public static bool RunUntil(Func<bool> done, float maxSeconds, float dt = 1 / 30f)
         {
@@ -150,19 +146,16 @@ namespace UnityEngine
             return done();
         }
 
-        internal static Vector3 ToWorld(Vector3 screen)
+        // Without a main camera the pointer maps as through the one the scene builders make.
+        static (Vector3 at, float unit) View()
         {
             var cam = Camera.main;
-            if (cam) return cam.ScreenToWorldPoint(screen);
-            return new Vector3((screen.x - ScreenWidth / 2f) / 100, (screen.y - ScreenHeight / 2f) / 100, screen.z - 10);
+            return cam ? (cam.transform.position, cam.Unit) : (new Vector3(0, 0, -10), 0.01f);
         }
 
-        static Vector3 ToScreen(Vector3 world)
-        {
-            var cam = Camera.main;
-            if (cam) return cam.WorldToScreenPoint(world);
-            return new Vector3(world.x * 100 + ScreenWidth / 2f, world.y * 100 + ScreenHeight / 2f, world.z + 10);
-        }
+        internal static Vector3 ToWorld(Vector3 screen) { var (at, unit) = View(); return Camera.ToWorld(screen, at, unit); }
+
+        static Vector3 ToScreen(Vector3 world) { var (at, unit) = View(); return Camera.ToScreen(world, at, unit); }
 
         public static void PointerTo(Vector3 world) => pointer.Add(() =>
         {
@@ -208,7 +201,7 @@ namespace UnityEngine
             Step();
         }
 
-        public static GameObject Asset(string name) => new GameObject(name, Assets.transform, null);
+        public static GameObject Asset(string name) => new GameObject(name, Assets.transform, false);
 
         public static void RegisterResource(string path, Object asset) => Resources.assets[path] = asset;
 

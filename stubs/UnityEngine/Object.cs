@@ -54,7 +54,7 @@ namespace UnityEngine
         {
             var r = new List<T>();
             foreach (var g in Driver.objects)
-                if (!g.dead && !g.IsAsset && g.activeInHierarchy)
+                if (!g.dead && g.activeInHierarchy)
                 {
                     if (g is T t) r.Add(t);
                     foreach (var c in g.comps) if (c is T ct && !c.dead) r.Add(ct);
@@ -103,7 +103,6 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
 
         internal virtual void Added() { }
-        internal virtual void Removed() { }
         internal virtual void Tick(float dt) { }
 
         internal void Remove()
@@ -117,17 +116,15 @@ namespace UnityEngine
             }
             dead = true;
             go.comps.Remove(this);
-            Removed();
         }
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
+        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
     }
 
@@ -144,7 +141,7 @@ namespace UnityEngine
                 if (this is MonoBehaviour m && m.awoken && go.activeInHierarchy) m.Call(value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => on && go.activeInHierarchy;
+        internal bool isActiveAndEnabled => on && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -162,8 +159,6 @@ namespace UnityEngine
                     if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition) { r = new Msg { m = m, n = m.GetParameters().Length }; break; }
             return msgs[(type, name)] = r;
         }
-
-        internal bool Has(string name) => Find(GetType(), name) != null;
 
         internal bool Call(string name, object arg = null)
         {
@@ -204,17 +199,15 @@ namespace UnityEngine
         public static void print(object message) => Debug.Log(message);
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float s;
         public WaitForSeconds(float seconds) { s = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new();

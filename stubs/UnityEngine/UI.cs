@@ -28,24 +28,19 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
     }
 
-    public class Selectable : UIBehaviour { }
-
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : UIBehaviour, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled) onClick.Invoke();
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => onClick.Invoke();
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : UIBehaviour, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] bool m_IsOn;
-        [SerializeField] ToggleGroup m_Group;
+        bool m_IsOn;
+        ToggleGroup m_Group;
 
         public ToggleGroup group
         {
@@ -79,10 +74,7 @@ namespace UnityEngine.UI
         protected virtual void OnEnable() { if (m_Group && !m_Group.toggles.Contains(this)) m_Group.toggles.Add(this); }
         protected virtual void OnDisable() { if (m_Group) m_Group.toggles.Remove(this); }
 
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled) isOn = !isOn;
-        }
+        public virtual void OnPointerClick(PointerEventData eventData) => isOn = !isOn;
     }
 
     public class ToggleGroup : UIBehaviour
@@ -99,33 +91,27 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
-        public Vector2 normalizedPosition { get; set; }
+        internal Vector2 normalizedPosition { get; set; }
     }
 
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        internal override void Added() => Driver.layouts.Add(this);
-        internal abstract void Layout();
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    public abstract class HorizontalOrVerticalLayoutGroup : UIBehaviour
     {
         public float spacing { get; set; }
-        internal bool vertical;
-        internal override void Layout()
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        internal override void Added() => Driver.layouts.Add(this);
+
+        internal void Layout()
         {
-            var size = ((RectTransform)transform).sizeDelta;
-            float at = vertical ? size.y / 2 : -size.x / 2;
+            float at = ((RectTransform)transform).sizeDelta.y / 2;
             foreach (Transform k in transform)
             {
                 if (!k.go.activeSelf || !(k is RectTransform r)) continue;
-                var s = r.sizeDelta;
-                if (vertical) { r.anchoredPosition = new Vector2(0, at - s.y / 2); at -= s.y + spacing; }
-                else { r.anchoredPosition = new Vector2(at + s.x / 2, 0); at += s.x + spacing; }
+                r.anchoredPosition = new Vector2(0, at - r.sizeDelta.y / 2);
+                at -= r.sizeDelta.y + spacing;
             }
         }
     }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { public VerticalLayoutGroup() { vertical = true; } }
 }
