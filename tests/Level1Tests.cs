@@ -100,19 +100,7 @@ public class Level1Tests
             Drag(At(tool), At(target), wiggles);
         }
 
-        for (int i = 0; i < 3; i++)
-        {
-            Driver.Run(2f);
-            Until(() => !Blocked && At("BedClickItem").x > -4.4f);
-            Tap(At("BedClickItem"));
-            Driver.Run(2f);
-            Until(() => !Blocked);
-            Tap(At("BedIcon" + i));
-            Driver.Run(1f);
-            Tap(At("CloseBtn"));
-        }
-        Until(() => !Blocked && GameObject.Find("NextBtn"));
-        Driver.Run(0.5f);
+        Decorate("Bed");
         Assert.Equal(2, GameObject.Find("bed_1").GetComponent<Bone2D.Slot>().displayIndex);
         Tap(At("NextBtn"));
         Until(() => Driver.LoadedScene == "MapPage");

@@ -166,19 +166,7 @@ public class Level2Tests
         Until(() => !Blocked && GameObject.Find("BubbleTool") && Mathf.Abs(At("BubbleTool").x - 1) < 0.01f);
         Drag(At("BubbleTool"), At("bubble_target"));
 
-        for (int i = 0; i < 3; i++)
-        {
-            Driver.Run(2f);
-            Until(() => !Blocked && GameObject.Find("LandClickItem") && At("LandClickItem").x > -4.4f);
-            Tap(At("LandClickItem"));
-            Driver.Run(2f);
-            Until(() => !Blocked);
-            Tap(At("LandIcon" + i));
-            Driver.Run(1f);
-            Tap(At("CloseBtn"));
-        }
-        Until(() => !Blocked && GameObject.Find("NextBtn"));
-        Driver.Run(0.5f);
+        Decorate("Land");
         Assert.Equal(2, GameObject.Find("land_1").GetComponent<Bone2D.Slot>().displayIndex);
         Tap(At("NextBtn"));
         Until(() => Driver.LoadedScene == "MapPage");

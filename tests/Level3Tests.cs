@@ -150,19 +150,7 @@ public class Level3Tests
         }
         Assert.Equal(1, GameObject.Find("axe_ice_remove_1").GetComponent<Slot>().displayIndex);
 
-        for (int i = 0; i < 3; i++)
-        {
-            Driver.Run(2f);
-            Until(() => !Blocked && At("BgClickItem").x > -4.4f);
-            Tap(At("BgClickItem"));
-            Driver.Run(2f);
-            Until(() => !Blocked);
-            Tap(At("BgIcon" + i));
-            Driver.Run(1f);
-            Tap(At("CloseBtn"));
-        }
-        Until(() => !Blocked && GameObject.Find("NextBtn"));
-        Driver.Run(0.5f);
+        Decorate("Bg");
         Assert.Equal(2, GameObject.Find("bg").GetComponent<Slot>().displayIndex);
         Tap(At("NextBtn"));
         for (int i = 0; i < 3; i++)

@@ -38,6 +38,7 @@ using Xunit;
 //   void Drag(Vector3 from, Vector3 to, int wiggles = 0)   press, 10 moves, wiggles of 5 px (repeat UI hovers), release
 //   void Until(Func<bool> done, float max = 30)           runs frames; fails the test on time-out
 //   void Shown(string name)       waits for the object named so, then until it is grown to full size and unblocked
+//   void Decorate(string key)     three times: first-bar "<K>ClickItem", icon "<K>Icon<i>", close; then waits for NextBtn
 public static class Kit
 {
     public static Transform Scene()
@@ -234,5 +235,22 @@ public static class Kit
         Until(() => GameObject.Find(name));
         Driver.Run(0.5f);
         Until(() => GameObject.Find(name).transform.lossyScale.x > 0.0099f && !Blocked);
+    }
+
+    public static void Decorate(string key)
+    {
+        for (int i = 0; i < 3; i++)
+        {
+            Driver.Run(2f);
+            Until(() => !Blocked && GameObject.Find(key + "ClickItem") && At(key + "ClickItem").x > -4.4f);
+            Tap(At(key + "ClickItem"));
+            Driver.Run(2f);
+            Until(() => !Blocked);
+            Tap(At(key + "Icon" + i));
+            Driver.Run(1f);
+            Tap(At("CloseBtn"));
+        }
+        Until(() => !Blocked && GameObject.Find("NextBtn"));
+        Driver.Run(0.5f);
     }
 }
