@@ -65,9 +65,10 @@ public class DecorateCanvasTests
         item = root.AddComponent<BaseDecorateItem>();
         item.mainPaint = root.AddComponent<RenderTexturePainter>();
         item.baseDisplay = Add<SpriteRenderer>("Base", root.transform, Vector3.zero);
-        item.colorSlot = colorSlot = Add<Slot>("color", root.transform, Vector3.zero);
+        var color = Add<Transform>("color", root.transform, Vector3.zero);
         for (int i = 0; i < 3; i++)
-            Add<SpriteRenderer>("color" + i, colorSlot.transform, Vector3.zero);
+            Add<SpriteRenderer>("color" + i, color, Vector3.zero);
+        item.colorSlot = colorSlot = color.gameObject.AddComponent<Slot>();
         colorSlot.displayIndex = 0;
         item.pattern = Add<SpriteRenderer>("Pattern", root.transform, Vector3.zero);
         item.stickerContainer = Add<Transform>("Stickers", root.transform, Vector3.zero);

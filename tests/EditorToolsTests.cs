@@ -8,12 +8,12 @@ public class EditorToolsTests
 {
     static Slot AddSlot(Armature armature, string name, string display)
     {
-        var slot = new GameObject(name).AddComponent<Slot>();
+        var slot = new GameObject(name);
         slot.transform.SetParent(armature.transform);
         var d = new GameObject(display);
         d.transform.SetParent(slot.transform);
         d.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(display);
-        return slot;
+        return slot.AddComponent<Slot>();
     }
 
     [Fact]

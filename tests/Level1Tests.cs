@@ -25,7 +25,9 @@ public class Level1Tests
         Slot(room, "bolster_1", -1.5f, 2, 1, -1);
         var bone = Go("lamp_bone", room.transform, 0, 2);
         bone.transform.localEulerAngles = new Vector3(0, 0, 20);
-        Slot(room, "lamp_rotate_1", 0, 2).inheritSlot = Go("lamp_ik", bone.transform).transform;
+        var lamp = Slot(room, "lamp_rotate_1", 0, 2);
+        lamp.transform.localEulerAngles = bone.transform.localEulerAngles;
+        lamp.inheritSlot = Go("lamp_ik", bone.transform).transform;
         Slot(room, "bed_1", 1.5f, 2, 3);
         Slot(room, "ice_swap_1", -3, 0);
         Slot(room, "dust_swap_1", -1.5f, 0);
@@ -91,6 +93,9 @@ public class Level1Tests
         Drag(At("DiamondTool"), At("diamond_target"), 2);
         Until(() => !GameObject.Find("FixPillowPopup(Clone)"));
         Tap(At("lamp_rotate_1_rotateclick"));
+        Driver.Run(1f);
+        var tilt = GameObject.Find("lamp_rotate_1").transform.localEulerAngles.z;
+        Assert.True(tilt < 0.01f || tilt > 359.99f, "lamp still tilted " + tilt);
 
         foreach (var (tool, target, wiggles) in new[] { ("HairdryerTool", "ice_swap_1_target", 40), ("CleanserTool", "cleanser_dust_swap_1_target", 2),
             ("HandkerchiefTool", "cleanser_dust_swap_1_target", 30), ("CleanerTool", "landdust_swap_1_target", 2), ("FeatherTool", "spiderweb_remove_1_target", 55) })

@@ -137,9 +137,10 @@ public static class Kit
 
     public static Slot Slot(Armature a, string name, float x, float y, int displays = 1, int shown = 0)
     {
-        var slot = Go(name, a.transform, x, y).AddComponent<Slot>();
+        var go = Go(name, a.transform, x, y);
         for (int i = 0; i < displays; i++)
-            Go(name + "_" + i, slot.transform).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(name + "_" + i);
+            Go(name + "_" + i, go.transform).AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(name + "_" + i);
+        var slot = go.AddComponent<Slot>();
         slot.displayIndex = shown;
         return slot;
     }

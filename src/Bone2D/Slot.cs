@@ -24,17 +24,37 @@ namespace Bone2D
             }
         }
 
+        List<GameObject> m_Displays;
+
+        // The displays are the children the slot holds when it wakes; a child added later (such as
+        // a display's flying copy) is not one.
+        void Awake()
+        {
+            m_Displays = new List<GameObject>();
+            foreach (Transform child in transform)
+            {
+                if (!child.GetComponent<Collider2D>())
+                    m_Displays.Add(child.gameObject);
+            }
+        }
+
+        // A slot that inherits a transform follows its world position and rotation, keeping its own z.
+        void Update()
+        {
+            if (inheritSlot)
+            {
+                transform.position = new Vector3(inheritSlot.position.x, inheritSlot.position.y, transform.position.z);
+                transform.rotation = inheritSlot.rotation;
+            }
+        }
+
         List<GameObject> displays
         {
             get
             {
-                List<GameObject> list = new List<GameObject>();
-                foreach (Transform child in transform)
-                {
-                    if (!child.GetComponent<Collider2D>())
-                        list.Add(child.gameObject);
-                }
-                return list;
+                if (m_Displays == null)
+                    Awake();
+                return m_Displays;
             }
         }
 
