@@ -110,6 +110,14 @@ public class Level2Tests
         }
     }
 
+    // Held on about 2.5 s past the end of its work, as children do: once let go, the tool must still leave the screen.
+    static void HoldOn(string tool, int wiggles, string target)
+    {
+        Use(tool, wiggles + 75, target);
+        Driver.Run(1f);
+        Assert.True(Mathf.Abs(At(tool).x) > 5.62f, tool + " is back on screen at " + At(tool));
+    }
+
     static void Press(string touch)
     {
         Until(() => !Blocked && GameObject.Find(touch) && GameObject.Find(touch).GetComponent<SpriteTouch>().touchEnable);
@@ -129,7 +137,7 @@ public class Level2Tests
         Drag(At("waste_throw_1_throw"), At("TrashTarget"));
         Drag(At("cup_drag_1_drag"), At("cup_1_dragtarget"));
         Tap(At("towel_rotate_1_rotateclick"));
-        Use("ShovelTool", 26, "snow_remov_1_target");
+        HoldOn("ShovelTool", 26, "snow_remov_1_target");
         Use("BroomTool", 35, "cleanser_dust_swap_1_target");
         Use("MopTool", 35, "water_remov_1_target");
         Use("BrushTool", 35, "fissure_remov_1_target");
@@ -141,7 +149,7 @@ public class Level2Tests
         Assert.Equal(-1, GameObject.Find("fissure_remove_1").GetComponent<Bone2D.Slot>().displayIndex);
 
         Press("toilet_click");
-        Use("Cleanser1Tool", 0, "toilet_dust_1");
+        HoldOn("Cleanser1Tool", 0, "toilet_dust_1");
         Use("Sponge1Tool", 52, "toilet_dust_1");
         Press("toilet_button");
         Use("Brush1Tool", 35, "addle_target");

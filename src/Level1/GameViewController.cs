@@ -450,6 +450,7 @@ namespace Level1
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                         {
                             LevelPageManager.Instance.uiController.ShowToolWithHand("CleanserTool");
@@ -495,7 +496,6 @@ namespace Level1
                 StartCoroutine(DelayCallBack(1, () =>
                 {
                     tool.SetDragEnable(false);
-                    tool.drager.BackPosition();
                     BaseGameUIController.HideTransform(tool, () =>
                         {
                             LevelPageManager.Instance.uiController.ShowToolWithHand("HandkerchiefTool");
@@ -545,7 +545,6 @@ namespace Level1
                 StartCoroutine(DelayCallBack(1, () =>
                 {
                     tool.SetDragEnable(false);
-                    tool.drager.BackPosition();
                     BaseGameUIController.HideTransform(tool, () =>
                         {
                             LevelPageManager.Instance.uiController.ShowToolWithHand("CleanerTool");
@@ -596,6 +595,7 @@ namespace Level1
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                         {
                             LevelPageManager.Instance.uiController.ShowFirstBar(null);

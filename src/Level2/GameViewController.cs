@@ -696,6 +696,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("BroomTool");
@@ -713,6 +714,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("MopTool");
@@ -730,6 +732,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("BrushTool");
@@ -747,6 +750,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         ShowSecondPopClick();
@@ -794,10 +798,9 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
-                    // The tool is returned to its start and hidden before the next tool is
-                    // offered.
+                    // The drag is ended and the tool slides out from where it is, so it leaves
+                    // the screen, before the next tool is offered.
                     tool.SetDragEnable(false);
-                    tool.drager.BackPosition();
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("Sponge1Tool");
@@ -839,6 +842,7 @@ namespace Level2
                     });
 
                     AudioManager.Instance.PlaySoundEffect("Vo/25", 1, 0.5f);
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () => { BlockLayer.Remove(); }).SetDelay(0.2f);
                 }));
             }, 0.02f, true);
@@ -886,6 +890,7 @@ namespace Level2
                     });
 
                     AudioManager.Instance.PlaySoundEffect("Vo/25", 1, 0.5f);
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () => { BlockLayer.Remove(); }).SetDelay(0.2f);
                 }));
             }, 0.03f, true);
@@ -924,7 +929,6 @@ namespace Level2
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
                     tool.SetDragEnable(false);
-                    tool.drager.BackPosition();
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("Brush2Tool");
@@ -943,6 +947,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("Sponge2Tool");
@@ -959,6 +964,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("Handkerchief2Tool");
@@ -975,6 +981,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         var armature = cleanWashbasinView.GetComponentInChildren<Armature>();
@@ -1045,7 +1052,6 @@ namespace Level2
                 StartCoroutine(DelayCallBack(1f, () =>
                 {
                     tool.SetDragEnable(false);
-                    tool.drager.BackPosition();
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         ShowBathtubBugsClick();
@@ -1062,6 +1068,7 @@ namespace Level2
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(1.0f, () =>
                 {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () =>
                     {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("Brush3Tool");
@@ -1111,6 +1118,7 @@ namespace Level2
                         AudioManager.Instance.PlaySoundEffect("toilet_water");
                     });
 
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform(tool, () => { BlockLayer.Remove(); }).SetDelay(0.2f);
                 }));
             }, 0.03f, true);

@@ -612,6 +612,7 @@ namespace Level3
             CommonToolLogicManager.Instance.HandleShovelTool(tool, delegate {
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("MopTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/21", 1f, 0.5f);
@@ -626,6 +627,7 @@ namespace Level3
             CommonToolLogicManager.Instance.HandleEraseSlot(tool, delegate {
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("CleanerTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/15", 1f, 0.5f);
@@ -668,6 +670,7 @@ namespace Level3
             CommonToolLogicManager.Instance.HandleEraseSlot(tool, delegate {
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("HandkerchiefTool");
                         BlockLayer.Remove(0f);
@@ -683,6 +686,7 @@ namespace Level3
             CommonToolLogicManager.Instance.HandleEraseSlot(tool, delegate {
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform<CollisionTriggerTool>(tool, delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("ScrubbrushTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/22", 1f, 0.5f);
@@ -705,6 +709,7 @@ namespace Level3
                     {
                         AdsManager.Instance.ShowInterstitialWithLoading();
                     }
+                    tool.SetDragEnable(false);
                     BaseGameUIController.HideTransform<CollisionTriggerTool>(tool, delegate{                        
                         LevelPageManager.Instance.uiController.ShowFirstBar();
                         AudioManager.Instance.PlaySoundEffect("Vo/17", 1f, 0.5f);
