@@ -40,11 +40,11 @@ public class ToolTargetSetting : MonoBehaviour
     {
         var targetsObjects = FindObjectsOfType<Collider2D>();
         targets = new GameObject[targetsObjects.Length];
+        toolTarget.Clear();
         foreach (var target in targetsObjects)
         {
             string targetName = target.name;
-            // Throws for a collider at the scene root, which has no parent.
-            string targetParentName = target.transform.parent.name;
+            string targetParentName = target.transform.parent?.name;
             int targetCount = 0;
             if (toolTarget.ContainsKey(targetName))
             {
@@ -70,11 +70,10 @@ public class ToolTargetSetting : MonoBehaviour
     void StartCheckTools()
     {
         var toolsObjects = FindObjectsOfType<UGUIDrag>();
-        // Kept when already set so names typed in the inspector survive a re-check; an existing
-        // array is not resized when the tool count changes.
-        if (toolTargetNames == null)
+        // Names typed in the inspector survive a re-check; the array follows the tool count.
+        if (toolTargetNames == null || toolTargetNames.Length != toolsObjects.Length)
         {
-            toolTargetNames = new string[toolsObjects.Length];
+            Array.Resize(ref toolTargetNames, toolsObjects.Length);
         }
         tools = new GameObject[toolsObjects.Length];
         foreach (var tool in toolsObjects)

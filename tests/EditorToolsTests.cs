@@ -86,20 +86,30 @@ public class EditorToolsTests
             if (n != "Cup2")
                 new GameObject("Arrow").transform.SetParent(g.transform);
         }
+        new GameObject("Floor").AddComponent<BoxCollider2D>();
         var setting = new GameObject("setting").AddComponent<ToolTargetSetting>();
+        setting.toolTargetNames = new string[0];
         setting.startCheck = true;
         Driver.Step();
         Assert.Equal(new[] { "MysawTool", "SpongeTool" }, setting.tools.Select(t => t.name));
         Assert.Equal(Vector2.zero, setting.tools[0].GetComponent<UGUIDrag>().dragOffset);
-        Assert.Equal(new[] { "Cup1", "Plate", "Cup2" }, setting.checkedToolTargetNames);
+        Assert.Equal(new[] { "Cup1", "Plate", "Cup2", "Floor" }, setting.checkedToolTargetNames);
 
-        setting.toolTargetNames = new[] { "Cup", "Plate" };
+        setting.toolTargetNames[0] = "Cup";
+        setting.toolTargetNames[1] = "Plate";
         setting.startSetupToolsTarget = true;
         Driver.Step();
         var saw = setting.tools[0].GetComponent<CollisionTriggerTool>();
         Assert.Equal(new[] { "Cup1", "Cup2" }, saw.colliders.Select(c => c.name));
         Assert.Equal(new[] { "Cup1" }, saw.draggingTips.Select(t => t.parent.name));
         Assert.Equal("Plate", setting.tools[1].GetComponent<CollisionTriggerTool>().colliders.Single().name);
+
+        Object.DestroyImmediate(GameObject.Find("Cup2"));
+        setting.startCheck = setting.startSetupToolsTarget = true;
+        Driver.Step();
+        Assert.Equal(new[] { "Cup1", "Plate", "Floor" }, setting.checkedToolTargetNames);
+        Assert.Equal(0, setting.toolTarget["Cup1"]);
+        Assert.Equal(new[] { "Cup1" }, saw.colliders.Select(c => c.name));
         Assert.Empty(Driver.Errors);
     }
 }
