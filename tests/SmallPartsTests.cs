@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GameUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -93,6 +94,23 @@ public class SmallPartsTests
         Driver.Run(0.6f);
         Assert.Equal(1, finished);
         Assert.Equal(Vector3.zero, shown.nextButton.transform.localScale);
+        Assert.Empty(Driver.Errors);
+    }
+
+    [Fact]
+    public void SkeletonCallbackRunsOnceForTheAnimationThatEndsAndMayChainTheNext()
+    {
+        Driver.Reset();
+        var role = new GameObject("Role").AddComponent<Spine.Unity.SkeletonAnimation>();
+        role.SetSkeletonData(Kit.Skeleton("1", "2", "3"));
+        var heard = new List<string>();
+        role.PlayAnimation("1", () => heard.Add("1"));
+        Driver.Run(0.5f);
+        role.PlayAnimation("2", () => { heard.Add("2"); role.PlayAnimation("3", () => heard.Add("3")); });
+        Driver.Run(2.5f);
+        role.PlayAnimation("1", false);
+        Driver.Run(1.5f);
+        Assert.Equal(new[] { "2", "3" }, heard);
         Assert.Empty(Driver.Errors);
     }
 

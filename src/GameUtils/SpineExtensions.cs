@@ -29,30 +29,30 @@ namespace GameUtils
 
         /// <summary>
         /// One pending completion callback per skeleton; a second call for the same skeleton
-        /// overwrites the entry, so the earlier handler can no longer be unsubscribed through it.
+        /// unsubscribes the earlier handler, whose animation it cuts off, before storing its own.
         /// </summary>
         public static Dictionary<SkeletonAnimation, Spine.AnimationState.TrackEntryDelegate> completeEntryDic =
             new Dictionary<SkeletonAnimation, Spine.AnimationState.TrackEntryDelegate>();
 
         public static void PlayAnimation(this SkeletonAnimation anim, string animationName, Action callBackOnce)
         {
-            // Fires on the first Complete event on any track, then unsubscribes itself so the
-            // callback runs only once.
+            // On the first Complete event on any track it unsubscribes itself, so the callback
+            // runs only once and may start the next animation with a callback of its own.
             Spine.AnimationState.TrackEntryDelegate callback = (trackEntry) =>
             {
+                anim.state.Complete -= completeEntryDic[anim];
+                completeEntryDic.Remove(anim);
                 if (callBackOnce != null)
                 {
                     callBackOnce();
                 }
-                // Looks up the handler by skeleton, so it removes whichever handler was stored
-                // last, not necessarily this one.
-                anim.state.Complete -= completeEntryDic[anim];
-                completeEntryDic.Remove(anim);
                 Debug.Log("remove: " + animationName);
             };
 
             // Subscribe before SetAnimation so a completion raised during the switch is not
             // missed.
+            if (completeEntryDic.ContainsKey(anim))
+                anim.state.Complete -= completeEntryDic[anim];
             anim.state.Complete += callback;
             completeEntryDic[anim] = callback;
 
