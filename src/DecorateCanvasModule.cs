@@ -209,7 +209,6 @@ public class DecorateCanvasModule : MonoBehaviour
         GamePageManager.gamePageInstance.PlayRandomSound();
 
         int index = DisplayGameObjects.GetIndexInParent(go);
-        GamePageManager.gamePageInstance.PlayRandomSound();
         float scale = 0.8f;
         Image stickerImage = go.transform.Find("Icon").GetComponent<Image>();
         GameObject newGo = new GameObject(stickerImage.sprite.name);
@@ -233,8 +232,8 @@ public class DecorateCanvasModule : MonoBehaviour
         {
             sr.sprite = stickerImage.sprite;
         }
-        // The sorting layer name is taken from the layer mask's ToString.
-        sr.sortingLayerName = decoLayerMask.ToString();
+        // The sorting layer is the one named like the layer in decoLayerMask.
+        sr.sortingLayerName = LayerMask.LayerToName((int)Mathf.Log(decoLayerMask, 2));
         sr.sortingOrder = 0;
 
         BoxCollider2D col = newGo.AddComponent<BoxCollider2D>();
@@ -311,7 +310,7 @@ public class DecorateCanvasModule : MonoBehaviour
             else
             {
                 float scaleX = Mathf.Sin(Time.frameCount) * 0.1f;
-                drager.transform.localScale += new Vector3(scaleX, scaleX, 1);
+                drager.transform.localScale += new Vector3(scaleX, scaleX, 0);
                 sr.color = Color.gray;
             }
         };

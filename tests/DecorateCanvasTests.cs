@@ -74,10 +74,10 @@ public class DecorateCanvasTests
         item.stickerContainer = Add<Transform>("Stickers", root.transform, Vector3.zero);
         var area = Add<BoxCollider2D>("PaintArea", root.transform, V(0, 1));
         area.size = new Vector2(6, 4);
-        area.gameObject.layer = 10;
+        area.gameObject.layer = LayerMask.NameToLayer("Water");
         item.paintArea = area;
         deco = root.AddComponent<DecorateCanvasModule>();
-        deco.decoLayerMask = 1 << 10;
+        deco.decoLayerMask = LayerMask.GetMask("Water");
         deco.baseDecorateItem = item;
         deco.defaultBgColorIndex = 0;
         deco.patternPath = "Pattern/p";
@@ -118,6 +118,7 @@ public class DecorateCanvasTests
         Assert.Equal(1, item.stickerContainer.childCount);
         Assert.Same(kept, item.stickerContainer.GetChild(0));
         Assert.Equal(new Vector2(-2.25f, 2.25f), (Vector2)kept.position);
+        Assert.Equal("Water", kept.GetComponent<SpriteRenderer>().sortingLayerName);
         Assert.Empty(Driver.Errors);
     }
 
