@@ -6,7 +6,7 @@ public class Level1Tests
 {
     static void Bedroom(Transform canvas)
     {
-        var ui = UI<Level1.GameUIController>(canvas, new[] { "BedClickItem" }, new[] { "BedIcons" });
+        var ui = UI<Level1.GameUIController>(canvas, new[] { "BedClickItem", "ClosetClickItem" }, new[] { "BedIcons", "ClosetIcons" });
         foreach (var name in new[] { "SpongeTool", "HairdryerTool", "CleanserTool", "HandkerchiefTool", "FeatherTool", "Brush1Tool", "Brush2Tool", "SpongeTool" })
             Tool(ui.transform, name);
         Tool(ui.transform, "CleanerTool", 800, 0, "1standby", "2work");
@@ -19,7 +19,7 @@ public class Level1Tests
         Slot(room, "book_drag_1", 0, -2);
         Slot(room, "book_1", 3.5f, -1).color = Color.clear;
         Slot(room, "closet_1", 3.5f, 1, 2);
-        Slot(room, "closet_1close", 3.5f, 2.5f);
+        Slot(room, "closet_1close", 3.5f, 2.5f, 2);
         Slot(room, "bolsterbad_drag", 1.5f, -2);
         Slot(room, "bolsterbad", -1.5f, 2).color = Color.clear;
         Slot(room, "bolster_1", -1.5f, 2, 1, -1);
@@ -41,6 +41,8 @@ public class Level1Tests
         game.container = view.transform;
         game.generator = generator;
         game.trashcan = Trashcan(view.transform, 8, -3);
+        game.trashcan.displayText = Go("Count", game.trashcan.transform).AddComponent<UnityEngine.UI.Text>();
+        game.trashcan.displayText.raycastTarget = false;
         game.outLineMat = new Material();
         var skeleton = Skeleton("1start", "9end");
         game.startStory = Story<Level1.LevelStartStory>(view.transform, skeleton, ("Vo/1", "1start"));
@@ -72,14 +74,18 @@ public class Level1Tests
         Level("Level1", Bedroom);
         Loading.Create("Level1", 0f);
         Until(() => GameObject.Find("Trashcan") && At("Trashcan").x < 3.01f);
+        var count = GameObject.Find("Count").GetComponent<UnityEngine.UI.Text>();
+        Assert.Equal(("1", Color.white), (count.text, count.color));
 
         Drag(At("waste_throw_1_throw"), At("TrashTarget"));
         Drag(At("book_drag_1_drag"), At("book_1_dragtarget"));
         Driver.Run(0.5f);
+        Assert.Equal(("0", Color.clear), (count.text, count.color));
         Assert.NotNull(GameObject.Find("book_drag_1_drag"));
         Assert.NotNull(GameObject.Find("Trashcan").GetComponentInChildren<Rigidbody2D>());
         Tap(At("closet_1_switchclick"));
         Drag(At("book_drag_1_drag"), At("book_1_dragtarget"));
+        Tap(At("closet_1_switchclick"));
         Drag(At("cup_drag_1_drag"), At("cup_1_dragtarget"));
         Drag(At("bolsterbad_drag_drag"), At("bolsterbad_dragtarget"));
 
@@ -105,6 +111,21 @@ public class Level1Tests
             Drag(At(tool), At(target), wiggles);
         }
 
+        for (int i = 0; i < 2; i++)
+        {
+            Driver.Run(2f);
+            Until(() => !Blocked && GameObject.Find("ClosetClickItem") && At("ClosetClickItem").x > -4.4f);
+            Tap(At("ClosetClickItem"));
+            Driver.Run(2f);
+            Until(() => !Blocked);
+            Tap(At("ClosetIcon0"));
+            Driver.Run(1f);
+            Tap(At("CloseBtn"));
+            Driver.Run(2f);
+            if (i == 0)
+                Tap(At("closet_1_switchclick"));
+        }
+        Assert.Equal(1, GameObject.Find("closet_1").GetComponent<Bone2D.Slot>().displayIndex);
         Decorate("Bed");
         Assert.Equal(2, GameObject.Find("bed_1").GetComponent<Bone2D.Slot>().displayIndex);
         Tap(At("NextBtn"));

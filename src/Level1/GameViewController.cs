@@ -28,7 +28,7 @@ namespace Level1
         int throwCount;
         int clearAwayCount;
         public Material outLineMat;
-        Material cacheMat;
+        Dictionary<Transform, Material> cacheMat = new Dictionary<Transform, Material>();
 
 		#region Mono
 		void Awake()
@@ -209,10 +209,9 @@ namespace Level1
 			// restores the item's scale.
 			parentSlot.currentDisplay.transform.DOKill (true);
 
-            // cacheMat is a single field that ShowRotateIndicator overwrites for every item, so
-            // every item gets the material of the last item it cached.
-            if(cacheMat!=null)
-                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat;
+            // Each item gets back the material ShowRotateIndicator cached for it.
+            if(cacheMat.ContainsKey(parentSlot.currentDisplay.transform))
+                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat[parentSlot.currentDisplay.transform];
 
             touch.touchEnable = false;
             var curButton = touch.GetComponentInChildren<ParticleSystem>();
@@ -401,7 +400,7 @@ namespace Level1
                     var rotateItem = rotateBtn.transform.GetComponentInParent<Slot>().currentDisplay.transform;
                     // The original material is cached before the outline material is applied, so
                     // it can be put back once the item is straightened.
-                    cacheMat = rotateItem.GetComponent<SpriteRenderer>().material;
+                    cacheMat[rotateItem] = rotateItem.GetComponent<SpriteRenderer>().material;
                     rotateItem.GetComponent<SpriteRenderer>().material = outLineMat;
 
                     Vector3 cacheScale = rotateItem.localScale;
@@ -651,7 +650,9 @@ namespace Level1
                 if(slot.name == "closet_1close" && mainArmature.GetSlot("closet_1").displayIndex==0)
                 {
                     slot.displayIndex = 0;
-                    Destroy(slot.GetComponentInChildren<SpriteTouch>().gameObject);
+                    var closetTouch = slot.GetComponentInChildren<SpriteTouch>();
+                    if (closetTouch)
+                        Destroy(closetTouch.gameObject);
                 }
             }
         }

@@ -35,7 +35,7 @@ namespace Level3
         bool allRotateDone = false;
 
         public UnityEngine.Material outLineMat;
-        UnityEngine.Material cacheMat;
+        Dictionary<Transform, UnityEngine.Material> cacheMat = new Dictionary<Transform, UnityEngine.Material>();
         public SpriteTouch playPianoTouch;
 
         string bgSlotName = "bg";
@@ -252,9 +252,9 @@ namespace Level3
             // DOKill(true) ends the endless yoyo pulse from ShowRotateIndicator at its end value
             // before the material is put back.
             parentSlot.currentDisplay.transform.DOKill(true);
-            if (cacheMat != null)
+            if (cacheMat.ContainsKey(parentSlot.currentDisplay.transform))
             {
-                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat;
+                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat[parentSlot.currentDisplay.transform];
             }
 
             touch.touchEnable = false;
@@ -556,8 +556,8 @@ namespace Level3
         }
 
         /// <summary>
-        /// Outlines and pulses every object that can still be rotated. Each one overwrites
-        /// cacheMat, so these objects must share one material for the restore to work.
+        /// Outlines and pulses every object that can still be rotated. Each one's own material is
+        /// kept in cacheMat for the restore.
         /// </summary>
         void ShowRotateIndicator()
         {
@@ -566,7 +566,7 @@ namespace Level3
                 if (item.touchEnable)
                 {
                     var rotateItem = item.transform.GetComponentInParent<Slot>().currentDisplay.transform;
-                    cacheMat = rotateItem.GetComponent<SpriteRenderer>().material;
+                    cacheMat[rotateItem] = rotateItem.GetComponent<SpriteRenderer>().material;
                     rotateItem.GetComponent<SpriteRenderer>().material = outLineMat;
 
                     Vector3 cacheScale = rotateItem.localScale;

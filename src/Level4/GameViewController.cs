@@ -52,7 +52,7 @@ namespace Level4
         int kitchenThrowCount;
 
         public Material outLineMat;
-        Material cacheMat;
+        Dictionary<Transform, Material> cacheMat = new Dictionary<Transform, Material>();
 
 
 
@@ -248,10 +248,9 @@ namespace Level4
             // snaps to its end scale.
             parentSlot.currentDisplay.transform.DOKill(true);
 
-            // cacheMat holds only the last material saved in ShowRotateIndicator, so every rotated
-            // item gets that same material back.
-            if (cacheMat != null)
-                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat;
+            // Each rotated item gets back the material ShowRotateIndicator saved for it.
+            if (cacheMat.ContainsKey(parentSlot.currentDisplay.transform))
+                parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat[parentSlot.currentDisplay.transform];
 
             touch.touchEnable = false;
             ParticleSystem heartP = touch.GetComponentInChildren<ParticleSystem>();
@@ -506,7 +505,7 @@ namespace Level4
                     Transform rotateItem = btn.transform.GetComponentInParent<Slot>().currentDisplay.transform;
                     // Saves the original material so OnRotateBtnClick can restore it after
                     // removing the outline.
-                    cacheMat = rotateItem.GetComponent<SpriteRenderer>().material;
+                    cacheMat[rotateItem] = rotateItem.GetComponent<SpriteRenderer>().material;
                     rotateItem.GetComponent<SpriteRenderer>().material = outLineMat;
                     Vector3 cacheScale = rotateItem.localScale;
                     var sequence = rotateItem.DOScale(cacheScale * 1.1f, 1).SetLoops(-1, LoopType.Yoyo).OnComplete(() =>
