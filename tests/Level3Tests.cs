@@ -11,7 +11,7 @@ public class Level3Tests
 
     static void Hall(Transform canvas)
     {
-        var ui = UI<Level3.GameUIController>(canvas, new[] { "BgClickItem" }, new[] { "BgIcons" });
+        var ui = UI<Level3.GameUIController>(canvas, new[] { "BgClickItem", "PianoClickItem" }, new[] { "BgIcons" });
         foreach (var name in new[] { "ShovelTool", "MopTool", "KettleTool", "HandkerchiefTool", "ScrubbrushTool" })
             Tool(ui.transform, name);
         Tool(ui.transform, "AxeTool", 800, 0, "2work", "1standby");
@@ -139,6 +139,8 @@ public class Level3Tests
     public void HallPlaysFromLoadingToTheMapWithLevelThreeDone()
     {
         StartHall();
+        // The box waits hidden, its parts wired, until the piano button or the next step shows it.
+        game.giftBox.gameObject.SetActive(false);
         Tap(At("lamp_rotate_rotateclick"));
         foreach (var (tool, target, wiggles) in new[] { ("AxeTool", "axe_ice_remove_1_target", 2), ("ShovelTool", "axe_ice_remove_1_target", 30),
             ("MopTool", "water_remove_1_target", 40), ("CleanerTool", "ground_dirty_remove_1_target", 2), ("KettleTool", "flowers_swap_1_target", 40),
@@ -152,10 +154,13 @@ public class Level3Tests
 
         Decorate("Bg");
         Assert.Equal(2, GameObject.Find("bg").GetComponent<Slot>().displayIndex);
+        Tap(At("PianoClickItem"));
+        Until(() => !Blocked && At("GiftBox").x < 0);
         Tap(At("NextBtn"));
         for (int i = 0; i < 3; i++)
         {
             Until(() => !Blocked && At("GiftBox").x < 0);
+            Assert.Equal(-1f, At("GiftBox").x, 3);
             Tap(At("GiftBox"));
         }
         var part = game.pianoPartParent.GetChild(0);

@@ -328,10 +328,13 @@ namespace Level3
 
         /// <summary>
         /// The box slides 7.68 units left from where it is. It needs three clicks, and each click
-        /// locks input during a 0.3 s shake.
+        /// locks input during a 0.3 s shake. A box already shown, by the piano button or the next
+        /// step, is left as it is.
         /// </summary>
         void ShowGiftbox()
         {
+            if (giftBox.GetComponent<HandleTarget>())
+                return;
             BlockLayer.Show("BlockLayer2");
             giftBox.gameObject.SetActive(true);
             giftBox.transform.DOLocalMoveX(-7.68f, 0.5f).SetRelative().OnComplete(delegate {
@@ -343,8 +346,7 @@ namespace Level3
             gitBoxTouch.onClick.AddListener(delegate {
                 AudioManager.Instance.PlaySoundEffect("UI/button", 1f);
                 BlockLayer.Show("BlockLayer2");
-                // The click count is kept on a HandleTarget added to the box. Each ShowGiftbox
-                // call adds another one with its own listener.
+                // The click count is kept on the HandleTarget added to the box.
                 handle.userInteger++;
                 giftBox.DOShakeScale(0.3f, 0.1f, 10, 90, true).OnComplete(delegate {
                     // On the third click the box opens. After 0.5 s the parts fall under physics.
