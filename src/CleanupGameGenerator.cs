@@ -665,12 +665,13 @@ public class CleanupGameGenerator : MonoBehaviour
             }
 
             // The old collider is removed and a new one is added after the sprite swap, so Unity
-            // rebuilds the outline from the new sprite. The new outline is then shrunk the same
-            // way as the original.
+            // rebuilds the outline from the new sprite. The new collider is then disabled and
+            // shrunk the same way as the original.
             DestroyImmediate(drager.GetComponent<PolygonCollider2D>());
             //更新 collider
             var newTrigger = drager.gameObject.AddComponent<PolygonCollider2D>();
             newTrigger.isTrigger = true;
+            newTrigger.enabled = false;
             ShrinkPolygonColliderPoints(newTrigger);
         }
 
@@ -846,10 +847,8 @@ public class CleanupGameGenerator : MonoBehaviour
     }
     
     /// <summary>
-    /// Checks every other point, stepping i by 2, and removes the middle one when its angle to each
-    /// neighbour differs by less than 30 degrees. Vector2.Angle measures between position vectors
-    /// from the collider's origin. For example, angles of 10° and 25° give a difference of 15°, so
-    /// the middle point is removed.
+    /// Checks every other point, stepping i by 2, and removes the middle one when the edge leaving
+    /// it turns less than 30 degrees from the edge reaching it, so only nearly straight points go.
     /// </summary>
     private static Vector2[] RemovePlane(Vector2[] lPath)
     {
@@ -862,10 +861,9 @@ public class CleanupGameGenerator : MonoBehaviour
             var v2 = lPath[i];
             var v3 = lPath[i + 1];
 
-            float angle1 = Vector2.Angle(v1, v2);
-            float angle2 = Vector2.Angle(v2, v3);
+            float angle = Vector2.Angle(v2 - v1, v3 - v2);
 
-            if (Mathf.Abs(angle1 - angle2) < 30f)
+            if (angle < 30f)
             {
                 removeList.Remove(v2);
             }

@@ -97,9 +97,8 @@ public class FixPillowPopupController : BasePopUp
             }).SetEase(Ease.InOutSine);
 
             CommonToolLogicManager.DOFadeSlot(currentTargetSlot, Color.white, 1f).SetDelay(0.5f);
-            // Each stitch turns and narrows the tear by an equal share. 24 / totalColliderCount is
-            // integer division, so with 5 colliders each step is 4 degrees, not 4.8.
-            parentBone.DORotate(new Vector3(0, 0, 24 / tool.totalColliderCount), 0.3f).SetRelative().SetDelay(0.5f);
+            // Each stitch turns and narrows the tear by an equal share.
+            parentBone.DORotate(new Vector3(0, 0, 24f / tool.totalColliderCount), 0.3f).SetRelative().SetDelay(0.5f);
             parentBone.DOScaleX(-0.01f / tool.totalColliderCount, 0.3f).SetRelative().SetDelay(0.5f);
             // Removed after the count is used above, so every stitch uses the same divisor.
             tool.RemoveCurrentCollider();
