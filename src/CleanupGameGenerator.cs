@@ -813,8 +813,7 @@ public class CleanupGameGenerator : MonoBehaviour
         
         // This always keeps path 0 and returns it.
         collider.pathCount = 1;
-        var rPath = collider.GetPath(0);
-        return rPath;
+        return collider.GetPath(0);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ public class LoadingMask : MonoBehaviour
     public static LoadingMask Show(Action onshow, Action onhide)
     {
         Transform newTransform =
-            (Transform)GameObject.Instantiate(Resources.Load<Transform>("LoadingMask")); ;
+            GameObject.Instantiate(Resources.Load<Transform>("LoadingMask"));
         GameObject containter = GameObject.FindGameObjectWithTag("Canvas");
 
         newTransform.SetParent(containter.transform);

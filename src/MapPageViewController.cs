@@ -186,8 +186,7 @@ public class MapPageViewController : MonoBehaviour
         // The level comes from the part of the button name after "_"; a name without a number
         // there makes int.Parse throw.
         string cmd = btn.name.LatterPart("_");
-        int newLv = int.Parse(cmd);
-        m_NextLv = newLv;
+        m_NextLv = int.Parse(cmd);
 
         // Moves by the button position scaled 3/1.1 to match the zoom from 1.1 to 3, bringing the
         // room toward the center.

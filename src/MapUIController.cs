@@ -47,7 +47,7 @@ public class MapUIController : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f, 0.4f);
 
         int audio = PlayerPrefs.GetInt("audio", 1);
-        btnSound.GetComponent<Toggle>().isOn = audio == 0 ? true : false;
+        btnSound.GetComponent<Toggle>().isOn = audio == 0;
         // Each call to ShowUI adds another listener, so a repeated reveal makes OnAudioChange run
         // several times per toggle.
         btnSound.GetComponent<Toggle>().onValueChanged.AddListener(OnAudioChange);

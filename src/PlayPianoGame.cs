@@ -42,7 +42,7 @@ public class PlayPianoGame : MonoBehaviour
 	public float Score {
 		// This is the fraction of notes hit perfectly, e.g. 6 of 8 gives 0.75. It is NaN or
 		// infinite when SetupMusic has not run or was given an empty array.
-		get { return (float)perfectMusicCount / (float)totalMusicCount; }
+		get { return (float)perfectMusicCount / totalMusicCount; }
 	}
 	private List<int> nowMusicIndexes = new List<int>();
 	private bool m_bIsStart;
@@ -149,11 +149,11 @@ public class PlayPianoGame : MonoBehaviour
 	private void PlayStateEffect (PlayEffectState state)
 	{
 		Transform effect = ObjectPool.Spawn<Transform> (playStatePrefab);
-		effect.transform.localScale = Vector3.zero;
-		effect.transform.position = new Vector3(0,0.3f,0);
+		effect.localScale = Vector3.zero;
+		effect.position = new Vector3(0,0.3f,0);
 		// The rise is relative and waits 0.5 seconds, so it runs while the effect shows before it
 		// shrinks.
-		effect.transform.DOLocalMoveY (0.3f, 0.3f)
+		effect.DOLocalMoveY (0.3f, 0.3f)
 			.SetDelay (0.5f)
 			.SetRelative ();
 
@@ -228,7 +228,7 @@ public class PlayPianoGame : MonoBehaviour
 
 		// Progress is the share of notes already dropped. For example, 3 of 8 left gives 0.625,
 		// which is eased in over one interval.
-		float rate = 1 - (float)nowMusicIndexes.Count / (float)totalMusicCount;
+		float rate = 1 - (float)nowMusicIndexes.Count / totalMusicCount;
 		if (playProgress) {
 			playProgress
 				.DOFillAmount (rate, musicInterval)
@@ -237,7 +237,7 @@ public class PlayPianoGame : MonoBehaviour
 		Transform musicKey = keys [index].transform;
 		// The note is parented to its key at local y 9. This puts it among the key's children for
 		// the timing check in OnKeyDown.
-		Transform music = ObjectPool.Spawn<Transform> (dropPrefab, musicKey.transform, new Vector2(0,9));
+		Transform music = ObjectPool.Spawn<Transform> (dropPrefab, musicKey, new Vector2(0,9));
 		RefreshClickKeyDisplay (musicKey);
 		// A note not tapped within 5 seconds reaches y -3, counts as a miss, and goes back to the
 		// pool.
@@ -260,7 +260,7 @@ public class PlayPianoGame : MonoBehaviour
 
 	private void RefreshClickKeyDisplay (Transform key)
 	{
-		if (key.transform.childCount == 1) {
+		if (key.childCount == 1) {
 			key.GetChild (0).GetComponent<SpriteRenderer> ().color = Color.clear;
 		} else {
 			key.GetChild (0).GetComponent<SpriteRenderer> ().color = Color.white;

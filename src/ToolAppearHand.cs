@@ -56,7 +56,7 @@ public class ToolAppearHand : MonoBehaviour
         // ends.
         Transform toolParent = tool.parent;
         tool.SetParent(content);
-        tool.transform.localPosition = Vector3.zero;    
+        tool.localPosition = Vector3.zero;    
         transform.GetComponent<RectTransform>().DOAnchorPos(appearPosition, animationTime).SetEase(animationEase).OnComplete(()=> {
             tool.SetParent(toolParent);
             transform.GetComponent<RectTransform>().DOAnchorPos(cachedPosition, animationTime);

@@ -34,13 +34,13 @@ public class UGUIToolsGenerator : MonoBehaviour
                 // Each sprite gets its own prefab copy under this object, with world position
                 // kept.
                 Transform toolTransform = Instantiate(toolPrefab, transform, true);
-                toolTransform.transform.localScale = Vector3.one;
+                toolTransform.localScale = Vector3.one;
                 // For example, "my_saw" becomes "MysawTool", given that FirstCharToUpper
                 // capitalises the first letter.
                 toolTransform.name = sprite.name.FirstCharToUpper().Replace("_", string.Empty) + "Tool";
                 // The prefab needs a child named "Display" with an Image, plus UGUIDrag and
                 // CollisionTriggerTool on its root, or this throws.
-                Image image = toolTransform.transform.Find("Display").GetComponent<Image>();
+                Image image = toolTransform.Find("Display").GetComponent<Image>();
                 image.sprite = sprite;
                 image.SetNativeSize();
                 image.raycastTarget = true;

@@ -53,8 +53,7 @@ namespace GameUtils
         {
             if (string.IsNullOrEmpty(input)) { return input ; }
             // Only the first character is upper-cased; the rest is left unchanged.
-            var newStr = input[0].ToString().ToUpper() + input.Substring(1);
-            return newStr;
+            return input[0].ToString().ToUpper() + input.Substring(1);
         }
 
 

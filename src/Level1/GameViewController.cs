@@ -154,7 +154,7 @@ namespace Level1
             {
                 // Books 1 to 3, skirts 1 to 4 and toys 1 to 3 can only be dropped into while the
                 // closet is open, so their colliders follow the door.
-                bool isOpen  = parentSlot.displayIndex == 1 ?  true:false;
+                bool isOpen = parentSlot.displayIndex == 1;
                 for (int i = 1; i < 4; i++)
                 {
                     string name = "book_" + i;

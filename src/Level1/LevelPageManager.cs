@@ -40,8 +40,7 @@ namespace Level1
             // The level index comes from the last character of the namespace, so "Level1" gives 1.
             // Only single-digit level numbers parse correctly; "Level12" would give 2.
             string name = MethodInfo.GetCurrentMethod().DeclaringType.Namespace;
-            int index = int.Parse(name.Substring(name.Length - 1, 1));
-            return index;
+            return int.Parse(name.Substring(name.Length - 1, 1));
         }
 
         protected override void PreLoadComplete()

@@ -34,9 +34,7 @@ namespace Level2
             // Only the last character is read: "Level2" gives 2, but a two-digit level such as
             // "Level12" would also give 2, and a namespace not ending in a digit makes int.Parse
             // throw.
-            int levelIndex = int.Parse(className.Substring(className.Length - 1, 1)); //get number in both namespace string end.
-
-            return levelIndex;
+            return int.Parse(className.Substring(className.Length - 1, 1)); //get number in both namespace string end.
         }
 
         protected override void PreLoadComplete()

@@ -108,7 +108,7 @@ namespace Level3
                     drag.hover.callBack.OnDropEvent.AddListener(OnDragToolDrop);
                     drag.hover.callBack.OnDropInEvent.AddListener(OnDragToolDropIn);
                     // The trashcan keeps the drag transform so it knows which items belong to it.
-                    trashcan.RegistTarget(drag.transform.transform);
+                    trashcan.RegistTarget(drag.transform);
                 }
             }
 
@@ -192,7 +192,7 @@ namespace Level3
             {
                 // Closet items can be dragged only while the closet shows display 1. book_1..3,
                 // skirt_1..4 and toy_1..3 are toggled, and a missing slot or collider is skipped.
-                bool enable = displaySlot.displayIndex == 1 ? true : false;
+                bool enable = displaySlot.displayIndex == 1;
                 for (int i = 1; i < 4; i++)
                 {
                     string slotName = "book_" + i;

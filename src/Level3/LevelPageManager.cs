@@ -34,8 +34,7 @@ namespace Level3
 			// The level number comes from the last character of this class's namespace, so Level3
 			// gives 3. A namespace whose last character is not a digit would make int.Parse throw.
 			string nameSpace = MethodBase.GetCurrentMethod ().DeclaringType.Namespace;
-			int levelIndex = int.Parse (nameSpace.Substring (nameSpace.Length - 1, 1));
-			return levelIndex;
+			return int.Parse (nameSpace.Substring (nameSpace.Length - 1, 1));
 		}
 
 		protected override void PreLoadComplete ()

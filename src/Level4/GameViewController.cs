@@ -481,7 +481,7 @@ namespace Level4
                     Vector3 cacheScale = dragItem.parentSlot.currentDisplay.transform.localScale;
                     // The yoyo loops forever, so OnComplete only runs when the tween is killed
                     // with complete, as in OnRotateBtnClick.
-                    var sequence = dragItem.parentSlot.currentDisplay.transform.DOScale(cacheScale * 1.1f, 1).SetLoops(-1, LoopType.Yoyo).OnComplete(()=> 
+                    dragItem.parentSlot.currentDisplay.transform.DOScale(cacheScale * 1.1f, 1).SetLoops(-1, LoopType.Yoyo).OnComplete(()=> 
                     {
                         dragItem.parentSlot.currentDisplay.transform.DOScale(cacheScale, 0.2f);
                     })
@@ -508,7 +508,7 @@ namespace Level4
                     cacheMat[rotateItem] = rotateItem.GetComponent<SpriteRenderer>().material;
                     rotateItem.GetComponent<SpriteRenderer>().material = outLineMat;
                     Vector3 cacheScale = rotateItem.localScale;
-                    var sequence = rotateItem.DOScale(cacheScale * 1.1f, 1).SetLoops(-1, LoopType.Yoyo).OnComplete(() =>
+                    rotateItem.DOScale(cacheScale * 1.1f, 1).SetLoops(-1, LoopType.Yoyo).OnComplete(() =>
                     {
                         rotateItem.DOScale(cacheScale, 0.2f);
                     }).SetDelay(Random.Range(0f, 0.5f))

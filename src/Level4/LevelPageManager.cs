@@ -35,8 +35,7 @@ namespace Level4
             // Reads the last character of this namespace as the level, so "Level4" gives 4; a
             // namespace not ending in one digit makes int.Parse throw.
             string ns = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Namespace;
-            int lvIndex = int.Parse(ns.Substring(ns.Length - 1, 1));
-            return lvIndex;
+            return int.Parse(ns.Substring(ns.Length - 1, 1));
         }
 
         protected override void PreLoadComplete()

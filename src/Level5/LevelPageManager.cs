@@ -31,8 +31,7 @@ namespace Level5
         {
             // The level comes from the namespace's last digit, so "Level5" gives 5.
             string ns = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Namespace;
-            int lvIndex = int.Parse(ns.Substring(ns.Length - 1, 1));
-            return lvIndex;
+            return int.Parse(ns.Substring(ns.Length - 1, 1));
         }
 
         protected override void OnLoadingRemoved()

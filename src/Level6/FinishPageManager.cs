@@ -35,8 +35,7 @@ namespace Level6
         {
             string ns = System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Namespace;
             // "Level6" gives 6 from the last character of the namespace.
-            int lvIndex = int.Parse(ns.Substring(ns.Length - 1, 1));
-            return lvIndex;
+            return int.Parse(ns.Substring(ns.Length - 1, 1));
         }
 
         protected override void OnLoadingRemoved()
