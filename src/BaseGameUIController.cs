@@ -201,8 +201,8 @@ public class BaseGameUIController : MonoBehaviour
                 // Dynamic icon groups are always parented under the left icon parent and are
                 // appended after the groups found in Awake, so they come last in SecondIcons
                 // order.
-                var dy = DyIcons.CreateIcons(item, secondIconParent);
-                SecondIcons.Add(dy.GetComponent<HorizontalOrVerticalLayoutGroup>());
+                var iconGroup = DyIcons.CreateIcons(item, secondIconParent);
+                SecondIcons.Add(iconGroup.GetComponent<HorizontalOrVerticalLayoutGroup>());
             }
         }
         yield return new WaitForEndOfFrame();
@@ -275,10 +275,10 @@ public class BaseGameUIController : MonoBehaviour
                     GamePageManager.gamePageInstance.baseGameViewController.SendMessage("OnToolsStart", cTool, SendMessageOptions.DontRequireReceiver);
                 });
 
-                string toolEndMethonName = "OnTool" + toolMethodName + "End";
+                string toolEndMethodName = "OnTool" + toolMethodName + "End";
                 baseTool.onToolEnd.AddListener(() =>
                 {
-                    GamePageManager.gamePageInstance.baseGameViewController.SendMessage(toolEndMethonName, cTool, SendMessageOptions.DontRequireReceiver);
+                    GamePageManager.gamePageInstance.baseGameViewController.SendMessage(toolEndMethodName, cTool, SendMessageOptions.DontRequireReceiver);
                     GamePageManager.gamePageInstance.baseGameViewController.SendMessage("OnToolsEnd", cTool, SendMessageOptions.DontRequireReceiver);
                 });
 
@@ -622,8 +622,8 @@ public class BaseGameUIController : MonoBehaviour
         Transform previousTran = m_SecondContent.GetChild(0);
         // Uses the name of the first child of the second content, with its last five characters
         // stripped. For example, "ColorIcons" sends "OnColorConfirmed". No receiver is required.
-        string secondConformMethodName = "On" + previousTran.name.Substring(0, previousTran.name.Length - 5) + "Confirmed";
-        GamePageManager.gamePageInstance.baseGameViewController.SendMessage(secondConformMethodName, SendMessageOptions.DontRequireReceiver);
+        string secondConfirmMethodName = "On" + previousTran.name.Substring(0, previousTran.name.Length - 5) + "Confirmed";
+        GamePageManager.gamePageInstance.baseGameViewController.SendMessage(secondConfirmMethodName, SendMessageOptions.DontRequireReceiver);
     }
 
     private void ClearSecondBarContent()
@@ -835,10 +835,10 @@ public class BaseGameUIController : MonoBehaviour
 
     public void ShowToolWithHand(string toolName)
     {
-        var tools = GamePageManager.gamePageInstance.baseGameViewController.allToolsDic;
+        var allTools = GamePageManager.gamePageInstance.baseGameViewController.allToolsDic;
         UGUIDrag currentTool;
         // On a miss currentTool stays null and the else branch logs.
-        tools.TryGetValue(toolName, out currentTool);
+        allTools.TryGetValue(toolName, out currentTool);
         // Both the hand and the tool are needed. When either is missing, every missing part is
         // logged.
         if (toolAppearHand && currentTool)

@@ -14,10 +14,10 @@ public class ChooseMusicPopupController : BasePopUp
 
 	void Awake()
 	{
-		var touchs = musicParent.GetComponentsInChildren<UITouchScale>();
-		for (int i = 0; i < touchs.Length; i++)
+		var touches = musicParent.GetComponentsInChildren<UITouchScale>();
+		for (int i = 0; i < touches.Length; i++)
 		{
-			var touch = touchs [i];
+			var touch = touches [i];
 			touch.onTouchClick.AddListener (() => {
 				OnMusicClick (touch);
 			});

@@ -122,18 +122,18 @@ public class CleanupGameGenerator : MonoBehaviour
     void ShrinkPolygonColliderPoints(PolygonCollider2D col)
     {
         //复制的时候会复制很多路径，把多路径都合并成一路径，并且选中点更多的那个路径
-        int maxValue = 0;
+        int maxPointCount = 0;
         for (int k = 0; k < col.pathCount; k++)
         {
             // Whenever a path is longer than any seen so far, it is copied into slot 0. Once the
             // loop ends, path 0 holds the longest path. For example, lengths 12, 40 and 8 leave
             // the 40-point path in slot 0.
-            if (col.GetPath(k).Length <= maxValue) continue;
-            maxValue = col.GetPath(k).Length;
+            if (col.GetPath(k).Length <= maxPointCount) continue;
+            maxPointCount = col.GetPath(k).Length;
             col.SetPath(0, col.GetPath(k));
         }
 
-        int n = col.pathCount;
+        int prevPathCount = col.pathCount;
         // Setting pathCount to 1 drops every path except slot 0, which is why the longest one was
         // moved there first.
         col.pathCount = 1;
@@ -143,8 +143,8 @@ public class CleanupGameGenerator : MonoBehaviour
         {
             RemoveShapes(col, minDeleteColliderPointDistance);
             col.enabled = remainCollider;
-            Debug.Log($"{col.name} :PrevPathCount: {n}" +
-                      $" MaxPointCount: {maxValue}" +
+            Debug.Log($"{col.name} :PrevPathCount: {prevPathCount}" +
+                      $" MaxPointCount: {maxPointCount}" +
                       $"   nowPointCount: {col.GetPath(0).Length}");
         }
     }
@@ -793,7 +793,7 @@ public class CleanupGameGenerator : MonoBehaviour
     
     private static Vector2[] GetOutlinePath(PolygonCollider2D collider)
     {
-        int outlidenPath = 0;
+        int outlinePathIndex = 0;
         float minPosX = Mathf.Infinity;
         for (int i = 0, m = collider.pathCount; i < m; i++)
         {
@@ -803,7 +803,7 @@ public class CleanupGameGenerator : MonoBehaviour
             {
                 if (v2.x < minPosX)
                 {
-                    outlidenPath = i;
+                    outlinePathIndex = i;
                     minPosX = v2.x;
                 }
             }

@@ -250,16 +250,16 @@ public class DecorateCanvasModule : MonoBehaviour
         {
             obj.transform.localScale = Vector3.one * scale;
             var colliders = Physics2D.OverlapPointAll(obj.transform.position, decoLayerMask);
-            bool isDestroy = false;
+            bool onPaintArea = false;
             foreach (var item in colliders)
             {
                 if (item == baseDecorateItem.paintArea)
                 {
-                    isDestroy = true;
+                    onPaintArea = true;
                     break;
                 }
             }
-            if (!isDestroy)
+            if (!onPaintArea)
             {
                 Transform temp = obj.transform;
                 Object.Destroy(obj);
@@ -291,18 +291,18 @@ public class DecorateCanvasModule : MonoBehaviour
             }
             mousePrePos = Input.mousePosition;
             var colliders = Physics2D.OverlapPointAll(obj.transform.position, decoLayerMask);
-            bool isDestroy = false;
+            bool onPaintArea = false;
             foreach (var item in colliders)
             {
                 if (item == baseDecorateItem.paintArea)
                 {
-                    isDestroy = true;
+                    onPaintArea = true;
                     break;
                 }
             }
             // While over the picture the sticker is white at normal size; outside it turns gray
             // and wobbles to warn that it will be removed.
-            if (isDestroy)
+            if (onPaintArea)
             {
                 obj.transform.localScale = Vector3.one * scale;
                 sr.color = Color.white;

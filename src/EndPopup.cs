@@ -62,11 +62,11 @@ public class EndPopup : MonoBehaviour {
         if (textGroup.Count > 0 && textStringGroup.Count > 0 && soundsGroup.Count > 0)
         {
             var text = textStringGroup[0];
-            var txT = textGroup[0];
+            var label = textGroup[0];
             var clip = soundsGroup[0];
             // Typing lasts 80% of the clip length, starting 0.3 s late, so the text finishes
             // before the voice; the sound starts in OnStart so it waits for that delay too.
-            txT.DOText(text, clip.length * 0.8f).SetDelay(0.3f).OnComplete(()=> {
+            label.DOText(text, clip.length * 0.8f).SetDelay(0.3f).OnComplete(()=> {
                 StartText();
             }).OnStart(()=> {
                 AudioManager.Instance.PlaySoundEffect(clip);

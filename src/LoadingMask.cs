@@ -23,9 +23,9 @@ public class LoadingMask : MonoBehaviour
     {
         Transform newTransform =
             GameObject.Instantiate(Resources.Load<Transform>("LoadingMask"));
-        GameObject containter = GameObject.FindGameObjectWithTag("Canvas");
+        GameObject container = GameObject.FindGameObjectWithTag("Canvas");
 
-        newTransform.SetParent(containter.transform);
+        newTransform.SetParent(container.transform);
         newTransform.localScale = Vector3.one;
         newTransform.localPosition = Vector3.zero;
         LoadingMask mask = newTransform.GetComponent<LoadingMask>();

@@ -20,7 +20,7 @@ public class MapPageViewController : MonoBehaviour
 
     public SpriteTouch[] sceneTouches;
 
-    private Coroutine showAnimationIEnumerator;
+    private Coroutine showAnimationCoroutine;
     int m_NextLv = 1;
 
     void Awake()
@@ -47,7 +47,7 @@ public class MapPageViewController : MonoBehaviour
         {
             // The flag is cleared first, so the intro plays once per entry from home.
             MapPageManager.EnterFromHomePage = false;
-            showAnimationIEnumerator = StartCoroutine(ShowAnim());
+            showAnimationCoroutine = StartCoroutine(ShowAnim());
         }
         else
         {
@@ -149,12 +149,12 @@ public class MapPageViewController : MonoBehaviour
 
     public void Skip()
     {
-        if (showAnimationIEnumerator != null)
+        if (showAnimationCoroutine != null)
         {
             // After the stop, Skip performs the same ending as a full intro.
-            StopCoroutine(showAnimationIEnumerator);
+            StopCoroutine(showAnimationCoroutine);
         }
-        showAnimationIEnumerator = null;
+        showAnimationCoroutine = null;
         mainSkeleton.PlayAnimation("5standby", false);
         AnimationFinish();
     }
@@ -185,8 +185,8 @@ public class MapPageViewController : MonoBehaviour
 
         // The level comes from the part of the button name after "_"; a name without a number
         // there makes int.Parse throw.
-        string cmd = btn.name.LatterPart("_");
-        m_NextLv = int.Parse(cmd);
+        string levelText = btn.name.LatterPart("_");
+        m_NextLv = int.Parse(levelText);
 
         // Moves by the button position scaled 3/1.1 to match the zoom from 1.1 to 3, bringing the
         // room toward the center.

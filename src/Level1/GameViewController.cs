@@ -171,10 +171,10 @@ namespace Level1
                 for (int i = 1; i < 5; i++)
                 {
                     string name = "skirt_" + i;
-                    var book = mainArmature.GetSlot(name);
-                    if (book)
+                    var skirt = mainArmature.GetSlot(name);
+                    if (skirt)
                     {
-                        var collider = book.GetComponentInChildren<Collider2D>();
+                        var collider = skirt.GetComponentInChildren<Collider2D>();
                         if (collider)
                         {
                             collider.enabled = isOpen;
@@ -184,10 +184,10 @@ namespace Level1
                 for (int i = 1; i < 4; i++)
                 {
                     string name = "toy_" + i;
-                    var book = mainArmature.GetSlot(name);
-                    if (book)
+                    var toy = mainArmature.GetSlot(name);
+                    if (toy)
                     {
-                        var collider = book.GetComponentInChildren<Collider2D>();
+                        var collider = toy.GetComponentInChildren<Collider2D>();
                         if (collider)
                         {
                             collider.enabled = isOpen;
@@ -214,10 +214,10 @@ namespace Level1
                 parentSlot.currentDisplay.GetComponent<SpriteRenderer>().material = cacheMat[parentSlot.currentDisplay.transform];
 
             touch.touchEnable = false;
-            var curButton = touch.GetComponentInChildren<ParticleSystem>();
-            if (curButton)
+            var particle = touch.GetComponentInChildren<ParticleSystem>();
+            if (particle)
             {
-                curButton.Stop();
+                particle.Stop();
             }
 
             // The rotate stage finishes only when every rotate button has been used once; the
@@ -271,10 +271,10 @@ namespace Level1
                 }
             }
 
-            var trayButton = tool.GetComponentInChildren<ParticleSystem>();
-            if (trayButton)
+            var particle = tool.GetComponentInChildren<ParticleSystem>();
+            if (particle)
             {
-                trayButton.Stop();
+                particle.Stop();
             }
             AudioManager.Instance.PlaySoundEffect("UI/tools_picked");
         }
@@ -290,10 +290,10 @@ namespace Level1
                 targetOutLine.color = new Color(0, 0, 0, 0);
             }
 
-            var trayButton = tool.GetComponentInChildren<ParticleSystem>();
-            if (trayButton)
+            var particle = tool.GetComponentInChildren<ParticleSystem>();
+            if (particle)
             {
-                trayButton.Play();
+                particle.Play();
             }
             LevelPageManager.Instance.uiController.HideHandClickTip();
             AudioManager.Instance.PlaySoundEffect("UI/tools_picked");
@@ -479,12 +479,12 @@ namespace Level1
 						// A water drop is shown only once per target; the HandleTarget component
 						// marks that it was already spawned. Each drop appears after a random
 						// delay of 0.5 to 2 seconds.
-						var cacheServal = spr.transform.localScale;
+						var cacheScale = spr.transform.localScale;
 						spr.transform.localScale = Vector3.zero;
 						var delay = UnityEngine.Random.Range (0.5f, 2f);
 						waterHandler = spr.gameObject.AddComponent<HandleTarget> ();
 						spr.DOFade (1, .3f).SetDelay (delay);
-						spr.transform.DOScale (cacheServal, .3f).SetDelay (delay);
+						spr.transform.DOScale (cacheScale, .3f).SetDelay (delay);
 					}
                 }
             }
@@ -861,9 +861,9 @@ namespace Level1
 
             // The copy starts at the touch point, just in front of the target in z, and grows from
             // 30% scale while it flies into place.
-            Vector3 screenPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            screenPos.z = target.position.z - 0.001f;
-            var newDisplay = Instantiate(target, screenPos, target.rotation, target.parent);
+            Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            worldPos.z = target.position.z - 0.001f;
+            var newDisplay = Instantiate(target, worldPos, target.rotation, target.parent);
             newDisplay.localScale = target.localScale * 0.3f;
             newDisplay.gameObject.SetActive(true);
             var afterpos = target.localPosition;

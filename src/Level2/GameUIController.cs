@@ -22,10 +22,10 @@ namespace Level2
             foreach (var tool in tools)
             {
                 // Tools without a CollisionTriggerTool are skipped and left to the base unlock.
-                CollisionTriggerTool second = tool.GetComponent<CollisionTriggerTool>();
-                if (second)
+                CollisionTriggerTool triggerTool = tool.GetComponent<CollisionTriggerTool>();
+                if (triggerTool)
                 {
-                    second.Unlock();
+                    triggerTool.Unlock();
                 }
             }
 

@@ -231,7 +231,7 @@ namespace Level2
         {
             #region Second Step
 
-            // toolNames and tagets are parallel arrays. Each tool at index i is paired with the
+            // toolNames and targets are parallel arrays. Each tool at index i is paired with the
             // target at the same index, so both must keep the same length and order.
             var toolNames = new[]
             {
@@ -239,14 +239,14 @@ namespace Level2
                 "Cleanser2Tool", "Brush2Tool", "Sponge2Tool", "Handkerchief2Tool", "Cleanser3Tool", "Brush3Tool",
                 "Handkerchief3Tool", "ShowerTool", "BubbleTool"
             };
-            var tagets = new[]
+            var targets = new[]
             {
                 "snow_remov_", "cleanser_dust_swap_", "water_remov_", "fissure_remov_", "toilet_dust_", "toilet_dust_",
                 "addle_target", "washbasin_dust_", "in_washbasin_dust_", "out_washbasin_dust_",
                 "mirror_washbasin_dust_5_target", "bath_dust_", "out_bath_dust_", "in_bath_dust_", "shower_target",
                 "bubble_target"
             };
-            SetupCollisionTriggerToolTarget(toolNames, tagets);
+            SetupCollisionTriggerToolTarget(toolNames, targets);
 
             #endregion
         }
@@ -264,7 +264,7 @@ namespace Level2
             {
                 // Display index 1 counts as the open closet. The item colliders follow it, so
                 // closing the closet disables them again.
-                bool showMoreNum = (parentSlot.displayIndex == 1);
+                bool isOpen = parentSlot.displayIndex == 1;
                 // Loop bounds are exclusive: books 1–3, skirts 1–4, toys 1–3. Missing slots or
                 // colliders are skipped.
                 for (int i = 1; i < 4; i++)
@@ -276,35 +276,35 @@ namespace Level2
                         var coll = slot.GetComponentInChildren<Collider2D>();
                         if (coll)
                         {
-                            coll.enabled = showMoreNum;
+                            coll.enabled = isOpen;
                         }
                     }
                 }
 
                 for (int i = 1; i < 5; i++)
                 {
-                    string bookSlotName = "skirt_" + i;
-                    var slot = mainArmature.GetSlot(bookSlotName);
+                    string skirtSlotName = "skirt_" + i;
+                    var slot = mainArmature.GetSlot(skirtSlotName);
                     if (slot)
                     {
                         var coll = slot.GetComponentInChildren<Collider2D>();
                         if (coll)
                         {
-                            coll.enabled = showMoreNum;
+                            coll.enabled = isOpen;
                         }
                     }
                 }
 
                 for (int i = 1; i < 4; i++)
                 {
-                    string bookSlotName = "toy_" + i;
-                    var slot = mainArmature.GetSlot(bookSlotName);
+                    string toySlotName = "toy_" + i;
+                    var slot = mainArmature.GetSlot(toySlotName);
                     if (slot)
                     {
                         var coll = slot.GetComponentInChildren<Collider2D>();
                         if (coll)
                         {
-                            coll.enabled = showMoreNum;
+                            coll.enabled = isOpen;
                         }
                     }
                 }
@@ -507,9 +507,9 @@ namespace Level2
             {
                 viewSwitchParent.gameObject.SetActive(false);
                 container.localScale = Vector3.zero;
-                var batrAramture = bathView.GetComponentInChildren<Armature>();
-                batrAramture.transform.localPosition = Vector3.zero;
-                batrAramture.PlayAnimation("1standby");
+                var bathArmature = bathView.GetComponentInChildren<Armature>();
+                bathArmature.transform.localPosition = Vector3.zero;
+                bathArmature.PlayAnimation("1standby");
                 LevelPageManager.Instance.uiController.ShowBathUI();
             }));
         }
@@ -877,9 +877,9 @@ namespace Level2
                                 cleanToiletView.gameObject.SetActive(false);
                                 this.container.localScale = Vector3.one;
                                 viewSwitchParent.gameObject.SetActive(true);
-                                var toiledDust = mainArmature.GetSlot("closestooldust_swap");
-                                toiledDust.color = Color.clear;
-                                LevelPageManager.Instance.PlayQuanpingsmallParticleAt(toiledDust.currentDisplay
+                                var toiletDust = mainArmature.GetSlot("closestooldust_swap");
+                                toiletDust.color = Color.clear;
+                                LevelPageManager.Instance.PlayQuanpingsmallParticleAt(toiletDust.currentDisplay
                                     .transform);
                                 OnSecondViewDone();
                                 BlockLayer.Remove();

@@ -88,8 +88,8 @@ namespace Level3
                         // slot throws right after this message.
                         Debug.LogError("没有找到可以拖动的【" + drag.parentSlot.gameObject.name + "】插槽对应的另外一个插槽名为【" + matchStr + "】的插槽，请检查！！！");
                     }
-                    var target1 = targetSlot.transform.Find(targetSlot.name + "_dragtarget");
-                    drag.hover.AddSpecifiedTarget(target1.GetComponent<Collider2D>());
+                    var dragTarget = targetSlot.transform.Find(targetSlot.name + "_dragtarget");
+                    drag.hover.AddSpecifiedTarget(dragTarget.GetComponent<Collider2D>());
                     clearAwayDrags.Add(drag);
                     drag.targetSlot = targetSlot;
                     drag.DragEnable = false;
@@ -146,8 +146,8 @@ namespace Level3
             {
                 var drag = item.GetComponent<SpriteDrag>();
                 drag.touchEnable = false;
-                var target1 = piano.GetSlot(item.name).GetComponentInChildren<Collider2D>();
-                item.AddSpecifiedTarget(target1, target1.transform.Find("Arrow"));
+                var partTarget = piano.GetSlot(item.name).GetComponentInChildren<Collider2D>();
+                item.AddSpecifiedTarget(partTarget, partTarget.transform.Find("Arrow"));
                 item.callBack.OnHoverEnterEvent.AddListener(OnPianoPartHover);
             }
 
@@ -341,9 +341,9 @@ namespace Level3
                 LevelPageManager.Instance.uiController.ShowHandClickTip(giftBox.transform.position);
                 BlockLayer.Remove(0);
             });
-            var gitBoxTouch = giftBox.GetComponent<SpriteTouch>();
+            var giftBoxTouch = giftBox.GetComponent<SpriteTouch>();
             var handle = giftBox.gameObject.AddComponent<HandleTarget>();
-            gitBoxTouch.onClick.AddListener(delegate {
+            giftBoxTouch.onClick.AddListener(delegate {
                 AudioManager.Instance.PlaySoundEffect("UI/button", 1f);
                 BlockLayer.Show("BlockLayer2");
                 // The click count is kept on the HandleTarget added to the box.
@@ -354,17 +354,17 @@ namespace Level3
                     if (handle.userInteger == 3)
                     {
                         LevelPageManager.Instance.uiController.HideHandClickTip();
-                        LevelPageManager.Instance.PlayQuanpingsmallParticleAt(gitBoxTouch);
-                        gitBoxTouch.touchEnable = false;
-                        DisplayGameObjects diplay = giftBox.GetComponentInChildren<DisplayGameObjects>();
-                        diplay.displayIndex = 1;
+                        LevelPageManager.Instance.PlayQuanpingsmallParticleAt(giftBoxTouch);
+                        giftBoxTouch.touchEnable = false;
+                        DisplayGameObjects display = giftBox.GetComponentInChildren<DisplayGameObjects>();
+                        display.displayIndex = 1;
                         // This is a second lock layered over the click lock. The extra layers are
                         // removed by the 1.5 s callback and by the Remove just below.
                         BlockLayer.Show("BlockLayer2");
                         StartCoroutine(DelayCallBack(0.5f, delegate {
-                            diplay.transform.Find("box_open/Box").gameObject.SetActive(false);
+                            display.transform.Find("box_open/Box").gameObject.SetActive(false);
                             giftBox.transform.Find("box_shadow").gameObject.SetActive(false);
-                            foreach (var item in diplay.GetComponentsInChildren<Rigidbody2D>())
+                            foreach (var item in display.GetComponentsInChildren<Rigidbody2D>())
                             {
                                 item.bodyType = RigidbodyType2D.Dynamic;
                             }
@@ -373,7 +373,7 @@ namespace Level3
 
 
                         StartCoroutine(DelayCallBack(1.5f, delegate {
-                            foreach (var item in diplay.GetComponentsInChildren<Rigidbody2D>())
+                            foreach (var item in display.GetComponentsInChildren<Rigidbody2D>())
                             {
                                 // Destroy is delayed until the end of the frame, so GetComponent
                                 // still works on item's GameObject in the lines that follow.

@@ -159,9 +159,9 @@ namespace Level4
                 // a dark silhouette; filled slots are already white and are left alone.
                 fruitHover.callBack.OnPickEvent.AddListener(tool =>
                 {
-                    foreach (var allFruits in refrigeratorFruitParent.GetComponentsInChildren<SpriteDragHoverListener>())
+                    foreach (var fruit in refrigeratorFruitParent.GetComponentsInChildren<SpriteDragHoverListener>())
                     {
-                        var fruitSlot = allFruits.specifiedTargets[0].GetComponentInParent<Slot>();
+                        var fruitSlot = fruit.specifiedTargets[0].GetComponentInParent<Slot>();
                         if (fruitSlot.color.a < 0.9f)
                         {
                             fruitSlot.color = new Color(0, 0, 0, 0.8f);
@@ -172,9 +172,9 @@ namespace Level4
                 // transparent.
                 fruitHover.callBack.OnDropEvent.AddListener(tool =>
                 {
-                    foreach (var allFruits in refrigeratorFruitParent.GetComponentsInChildren<SpriteDragHoverListener>())
+                    foreach (var fruit in refrigeratorFruitParent.GetComponentsInChildren<SpriteDragHoverListener>())
                     {
-                        var fruitSlot = allFruits.specifiedTargets[0].GetComponentInParent<Slot>();
+                        var fruitSlot = fruit.specifiedTargets[0].GetComponentInParent<Slot>();
                         if (fruitSlot.color.a < 0.9f)
                         {
                             fruitSlot.color = Color.clear;
@@ -271,7 +271,7 @@ namespace Level4
         {
             var listener = tool.GetComponent<SpriteDragHoverListener>();
             Collider2D collider = listener.specifiedTargets[0];
-            var dummy = collider.GetComponent<SpriteRenderer>();
+            var targetSprite = collider.GetComponent<SpriteRenderer>();
           
             var img = tool.GetComponent<SpriteRenderer>();
             // The skeleton copy of a tool is expected in a slot named after the tool sprite plus
@@ -282,8 +282,8 @@ namespace Level4
 
             // The drop target turns into a half-transparent dark hint only while its collider is
             // enabled.
-            if (collider.enabled && dummy)
-                dummy.color = new Color(0, 0, 0, 0.5f);
+            if (collider.enabled && targetSprite)
+                targetSprite.color = new Color(0, 0, 0, 0.5f);
             // Every drag tool must have a child named "1public", or Find returns null and
             // GetComponent throws.
             var heartP = tool.transform.Find("1public").GetComponent<ParticleSystem>();
@@ -298,7 +298,7 @@ namespace Level4
         {
             var listener = tool.GetComponent<SpriteDragHoverListener>();
             Collider2D collider = listener.specifiedTargets[0];
-            var dummy = collider.GetComponent<SpriteRenderer>();
+            var targetSprite = collider.GetComponent<SpriteRenderer>();
 
             // The skeleton copy is shown again only after the dragged tool has tweened back, and
             // only once per drop.
@@ -310,8 +310,8 @@ namespace Level4
                     toolInSkeleton.color = Color.white;
             };
 
-            if (collider.enabled && dummy)
-                dummy.color = new Color(0, 0, 0, 0);
+            if (collider.enabled && targetSprite)
+                targetSprite.color = new Color(0, 0, 0, 0);
             var heartP = tool.transform.Find("1public").GetComponent<ParticleSystem>();
             if (heartP)
                 heartP.Play();
@@ -340,7 +340,7 @@ namespace Level4
                     trashcan.transform.DOLocalMoveX(5, 1).SetRelative().SetDelay(1).OnComplete(() =>
                     {
                         trashcan.gameObject.SetActive(false);
-                        ShowreFrigeratorFruit();
+                        ShowRefrigeratorFruit();
                         AudioManager.Instance.PlaySoundEffect("Vo/39");
                     });
                 }else if (throwCount == kitchenThrowCount)
@@ -354,8 +354,8 @@ namespace Level4
             }
             else
             {
-                Slot targetslot = target.GetComponentInParent<Slot>();
-                targetslot.color = Color.white;
+                Slot targetSlot = target.GetComponentInParent<Slot>();
+                targetSlot.color = Color.white;
                 AudioManager.Instance.PlaySoundEffect("right");
                 LevelPageManager.Instance.PlayQuanpingsmallParticleAt(target.transform);
                 // The target is destroyed at once so the same place cannot take a second drop.
@@ -377,14 +377,14 @@ namespace Level4
 
         void OnFruitDropIn(GameObject tool, GameObject target)
         {
-            Slot targetslot = target.GetComponentInParent<Slot>();
-            targetslot.color = Color.white;
-            LevelPageManager.Instance.PlayQuanpingsmallParticleAt(targetslot.currentDisplay.transform);
+            Slot targetSlot = target.GetComponentInParent<Slot>();
+            targetSlot.color = Color.white;
+            LevelPageManager.Instance.PlayQuanpingsmallParticleAt(targetSlot.currentDisplay.transform);
             Object.DestroyImmediate(target);
             Object.DestroyImmediate(tool.gameObject);
 
             // Each fruit placed brings in the next one, until none are left.
-            ShowreFrigeratorFruit();
+            ShowRefrigeratorFruit();
 
         }
 
@@ -414,7 +414,7 @@ namespace Level4
             }
         }
 
-        void ShowreFrigeratorFruit()
+        void ShowRefrigeratorFruit()
         {
 
             if (refrigeratorFruitParent.childCount > 0)
@@ -585,10 +585,10 @@ namespace Level4
         {
             // The last 9 characters of the button name are dropped and "Icons" added; the name
             // must have at least 9 characters, or Substring throws.
-            string roomName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
-            Debug.Log(roomName);
+            string barName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
+            Debug.Log(barName);
 
-            LevelPageManager.Instance.uiController.ShowSecondBar(roomName);
+            LevelPageManager.Instance.uiController.ShowSecondBar(barName);
 
             mainArmature.transform.localScale = Vector3.zero;
             cleanRefrigeratorView.gameObject.SetActive(true);
@@ -598,10 +598,10 @@ namespace Level4
 
         public void OnStickerClickClick(Button btn)
         {
-            string roomName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
-            Debug.Log(roomName);
+            string barName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
+            Debug.Log(barName);
 
-            LevelPageManager.Instance.uiController.ShowSecondBar(roomName);
+            LevelPageManager.Instance.uiController.ShowSecondBar(barName);
 
             mainArmature.transform.localScale = Vector3.zero;
             cleanRefrigeratorView.gameObject.SetActive(true);
@@ -612,10 +612,10 @@ namespace Level4
 
         public void OnDiamondClickClick(Button btn)
         {
-            string roomName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
-            Debug.Log(roomName);
+            string barName = btn.name.Substring(0, btn.name.Length - 9) + "Icons";
+            Debug.Log(barName);
 
-            LevelPageManager.Instance.uiController.ShowSecondBar(roomName);
+            LevelPageManager.Instance.uiController.ShowSecondBar(barName);
 
             mainArmature.transform.localScale = Vector3.zero;
             cleanRefrigeratorView.gameObject.SetActive(true);

@@ -37,15 +37,15 @@ namespace Level5
         protected override void OnLoadingRemoved()
         {
             base.OnLoadingRemoved();
-            var tt = "Level" + currentLevelIndex;
+            var level = "Level" + currentLevelIndex;
             // Only Level1 skips the scene lock; every other index shows the lock before the game
             // starts.
-            if (tt == "Level1")
+            if (level == "Level1")
             {
                 StartGame();
                 return;
             }
-            ShowSceneLock(tt, () =>
+            ShowSceneLock(level, () =>
             {
                 StartGame();
             });

@@ -41,9 +41,9 @@ namespace Level6
         protected override void OnLoadingRemoved()
         {
             base.OnLoadingRemoved();
-            var tt = "Level" + currentLevelIndex;
+            var level = "Level" + currentLevelIndex;
             // The closing scene always shows the scene lock, with no Level1 exception.
-            ShowSceneLock(tt, () =>
+            ShowSceneLock(level, () =>
             {
                 StartFinish();
             });
