@@ -595,7 +595,7 @@ namespace Level3
                 tool.RemoveCurrentCollider(delegate {
                     BlockLayer.Show("BlockLayer2");
                     StartCoroutine(DelayCallBack(0.5f, delegate {
-                        BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,null,true).OnComplete(delegate {
+                        BaseGameUIController.HideTransform(tool,null,true).OnComplete(delegate {
                             BlockLayer.Remove(0f);
                         });
                         LevelPageManager.Instance.uiController.ShowToolWithHand("ShovelTool");
@@ -615,7 +615,7 @@ namespace Level3
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
                     tool.SetDragEnable(false);
-                    BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
+                    BaseGameUIController.HideTransform(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("MopTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/21", 1f, 0.5f);
                         BlockLayer.Remove(0f);
@@ -630,7 +630,7 @@ namespace Level3
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
                     tool.SetDragEnable(false);
-                    BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
+                    BaseGameUIController.HideTransform(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("CleanerTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/15", 1f, 0.5f);
                         BlockLayer.Remove(0f);
@@ -654,7 +654,7 @@ namespace Level3
                 tool.RemoveCurrentCollider(delegate {
                     BlockLayer.Show("BlockLayer2");
                     StartCoroutine(DelayCallBack(0.5f, delegate {
-                        BaseGameUIController.HideTransform<CollisionTriggerTool>(tool).OnComplete(delegate {
+                        BaseGameUIController.HideTransform(tool).OnComplete(delegate {
                             BlockLayer.Remove(0f);                            
                         });
 
@@ -673,7 +673,7 @@ namespace Level3
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
                     tool.SetDragEnable(false);
-                    BaseGameUIController.HideTransform<CollisionTriggerTool>(tool,delegate {
+                    BaseGameUIController.HideTransform(tool,delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("HandkerchiefTool");
                         BlockLayer.Remove(0f);
                     }).SetDelay(0.2f);
@@ -689,7 +689,7 @@ namespace Level3
                 BlockLayer.Show("BlockLayer2");
                 StartCoroutine(DelayCallBack(0.7f, delegate {
                     tool.SetDragEnable(false);
-                    BaseGameUIController.HideTransform<CollisionTriggerTool>(tool, delegate {
+                    BaseGameUIController.HideTransform(tool, delegate {
                         LevelPageManager.Instance.uiController.ShowToolWithHand("ScrubbrushTool");
                         AudioManager.Instance.PlaySoundEffect("Vo/22", 1f, 0.5f);
                         BlockLayer.Remove(0f);
@@ -712,7 +712,7 @@ namespace Level3
                         AdsManager.Instance.ShowInterstitialWithLoading();
                     }
                     tool.SetDragEnable(false);
-                    BaseGameUIController.HideTransform<CollisionTriggerTool>(tool, delegate{                        
+                    BaseGameUIController.HideTransform(tool, delegate{                        
                         LevelPageManager.Instance.uiController.ShowFirstBar();
                         AudioManager.Instance.PlaySoundEffect("Vo/17", 1f, 0.5f);
                         BlockLayer.Remove(0f);

@@ -45,7 +45,7 @@ namespace Level4
         }
 
         /// <summary>
-        /// The name is kept as is; this only starts the dialogue coroutine.
+        /// This only starts the dialogue coroutine.
         /// </summary>
         void ShowArmature()
         {
